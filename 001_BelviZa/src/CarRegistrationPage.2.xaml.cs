@@ -1,0 +1,36 @@
+using Plugin.Media;
+using Plugin.Media.Abstractions;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelviZa
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CarRegistrationPage : ContentPage
+    {
+        #region initialization
+        public CarRegistrationPage()
+        {
+            InitializeComponent();
+            
+        }
+
+        public CarRegistrationPage(string cardetails)
+        {
+            InitializeComponent();
+            // cardetails must be JSON text of a CarDetail, not null.
+            var result = Newtonsoft.Json.JsonConvert.DeserializeObject<CarDetail>(cardetails);
+            // Make and colour are upper-cased to match the picker entries, so both must be
+            // non-null in the stored details.
+            PickCarMake.SelectedItem = result.make.ToUpper();
+            CarModel.Text = result.model;
+            CarPlateNumber.Text = result.no_plat;
+            CarColor.SelectedItem = result.color.ToUpper();
+            CarEngineCapacity.Text = result.engine_capacity;
+
+        }
+
+        #endregion
+    }
+}

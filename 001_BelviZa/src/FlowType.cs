@@ -1,0 +1,13 @@
+namespace BelviZa
+{
+    /// <summary>
+    /// Sample flow categories of the UI kit.
+    /// </summary>
+    public enum FlowType
+    {
+        Chat,
+        Ecommerce,
+        Movies,
+        Tasks
+    }
+}

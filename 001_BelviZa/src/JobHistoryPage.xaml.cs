@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using BelviZa.Helpers.NorlelorRelated;
+using BelviZa.Helpers.NorlelorRelated.ApiModel;
+using BelviZa.Helpers.NorlelorRelated.Constant;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelviZa
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class JobHistoryPage : ContentPage
+    {
+        DriverHelper driverHelper;
+        private BookingPreDefinedInfo bookingPreDefinedInfo;
+
+        public JobHistoryPage()
+        {
+            InitializeComponent();
+            driverHelper = new DriverHelper();
+            GetAllJobsDataAsync();
+
+            ListJobHistory.RefreshCommand = new Command(() =>
+            {
+                GetAllJobsDataAsync();
+                // GetAllJobsDataAsync is not awaited, so the spinner clears at once, before the
+                // new list arrives.
+                ListJobHistory.IsRefreshing = false;
+            });
+
+            // Runs without being awaited; until it completes, bookingPreDefinedInfo stays null and
+            // a trip tapped meanwhile gets null in its details page.
+            GetPredefinedInfo();
+        }
+
+        private async void GetPredefinedInfo()
+        {
+            //GetAllPredefined Information
+            bookingPreDefinedInfo = await driverHelper.GetAllPredefinedInfo();
+        }
+
+        private async void GetAllJobsDataAsync()
+        {
+            var content = await driverHelper.GetDriverAllJobs();
+
+            // A null result leaves the current list shown unchanged.
+            if (content != null)
+            {
+                ListJobHistory.ItemsSource = null;
+
+                // Keeps only the SB08 and SB09 statuses, matched ignoring case.
+                var sortedList = content.Where(e =>
+                                    e.BookingStatusCode.Equals(BookingStatus.SB08.StatusCode, StringComparison.OrdinalIgnoreCase) || 
+                                    e.BookingStatusCode.Equals(BookingStatus.SB09.StatusCode, StringComparison.OrdinalIgnoreCase)).ToList();
+
+                ListJobHistory.ItemsSource = sortedList;
+            }
+        }
+
+        private async void btnGoBack(object sender, EventArgs e)
+        {
+            await Navigation.PopModalAsync();
+        }
+
+        private async void ListJobHistory_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+
+            // Clearing SelectedItem below raises this event again with null, which this check
+            // skips.
+            if (e.SelectedItem != null)
+            {
+                // Disabled until the details page is pushed, so a second tap cannot open another
+                // one.
+                ListJobHistory.IsEnabled = false;
+                var selectedJob = (DriverJobViewModel)e.SelectedItem;
+
+                //Deselect the selected
+                this.ListJobHistory.SelectedItem = null;
+                //navigate to job detail page
+                await Navigation.PushModalAsync(new JobDetailPage(selectedJob,"VO", bookingPreDefinedInfo));
+                ListJobHistory.IsEnabled = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,81 @@
+using BelviZa.Helpers.NorlelorRelated;
+using BelviZa.Helpers.NorlelorRelated.ApiModel;
+using System;
+using System.Collections.Generic;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelviZa
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MyWalletPage : ContentPage
+    {
+        DriverHelper driverHelper;
+        
+        List<DriverWalletTransactionViewModel> GetMyWalletData = new List<DriverWalletTransactionViewModel>();
+        DriverWalletInfoViewModel driverWalletInfoViewModel = new DriverWalletInfoViewModel();
+
+        public MyWalletPage()
+        {
+            InitializeComponent();
+            driverHelper = new DriverHelper();
+            LatestWalletBalance.Text = "";
+            // Both loads start without being awaited, so the constructor returns at once and the
+            // label and list fill in whenever each call finishes.
+            GetLatestBalance();
+            GetWalletTrxRecordsDataAsync();
+            ListMyWallet.RefreshCommand = new Command(() =>
+            {
+                GetWalletTrxRecordsDataAsync();
+                // Runs right after starting the fetch, not after it completes, so the spinner
+                // stops before new rows arrive.
+                ListMyWallet.IsRefreshing = false;
+            });
+        }
+        private async void GetLatestBalance()
+        {
+            driverWalletInfoViewModel = await driverHelper.GetLatestBalanceData();
+            if (driverWalletInfoViewModel != null)
+            {
+                LatestWalletBalance.Text = driverWalletInfoViewModel.Balance.ToString("0.00");
+            }
+            else
+            {
+                // No balance data shows zero instead of a blank label.
+                LatestWalletBalance.Text = "0.0";
+            }
+        }
+
+        private async void GetWalletTrxRecordsDataAsync()
+        {
+            GetMyWalletData = await driverHelper.GetTrxRecordsAsync();
+            if (GetMyWalletData != null)
+            {
+                // Nulling first forces the ListView to rebind even if the helper returns the same
+                // list instance.
+                ListMyWallet.ItemsSource = null;
+                ListMyWallet.ItemsSource = GetMyWalletData;
+            }
+        }
+
+        private async void btnGoBack(object sender, EventArgs e)
+        {
+            await Navigation.PopModalAsync();
+        }
+
+        private async void Withdraw_Clicked(object sender, EventArgs e)
+        {
+            await DisplayAlert("Coming Soon!", "This option will be available soon", "OK");
+        }
+
+        private async void Transfer_Clicked(object sender, EventArgs e)
+        {
+            await DisplayAlert("Coming Soon!", "This option will be available soon", "OK");
+        }
+
+        private async void Terms_Clicked(object sender, EventArgs e)
+        {
+            await DisplayAlert("Coming Soon!", "This option will be available soon", "OK");
+        }
+    }
+}
