@@ -112,7 +112,7 @@ namespace UXDivers.Gorilla
 		{
 			var imageHolder = sender as VisualElement;
 
-			const string imageNameProperty = nameof(ImageProperties.ImageName);
+			const string imageNameProperty = ImageProperties.ImageNamePropertyPrefix;
 			int index;
 			if (imageHolder == null ||
 				!e.PropertyName.StartsWith(imageNameProperty, StringComparison.Ordinal) ||

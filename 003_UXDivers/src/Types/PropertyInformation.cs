@@ -1,0 +1,7 @@
+namespace UXDivers.Types
+{
+	internal abstract class PropertyInformation
+	{
+		public abstract string Name { get; }
+	}
+}

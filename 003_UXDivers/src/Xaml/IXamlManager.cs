@@ -1,0 +1,7 @@
+namespace UXDivers.Xaml
+{
+	internal interface IXamlManager
+	{
+		XamlDocument Read (string xaml);
+	}
+}
