@@ -4,13 +4,12 @@ using Xamarin.Forms.Xaml;
 
 namespace BelviZa
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : Application
     {
-        public App()
-        {
-            InitializeComponent();
-        }
+        /// <summary>
+        /// The look of the grial Checkbox that App.xaml's implicit style gives every checkbox.
+        /// </summary>
+        public static ControlTemplate CheckboxTemplate { get; } = new ControlTemplate(CreateCheckTemplateContent);
 
         /// <summary>
         /// Builds a fresh element tree on every call, so no elements are shared between the

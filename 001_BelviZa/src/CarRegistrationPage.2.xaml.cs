@@ -6,19 +6,11 @@ using Xamarin.Forms.Xaml;
 
 namespace BelviZa
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CarRegistrationPage : ContentPage
     {
         #region initialization
-        public CarRegistrationPage()
+        public CarRegistrationPage(string cardetails) : this()
         {
-            InitializeComponent();
-            
-        }
-
-        public CarRegistrationPage(string cardetails)
-        {
-            InitializeComponent();
             // cardetails must be JSON text of a CarDetail, not null.
             var result = Newtonsoft.Json.JsonConvert.DeserializeObject<CarDetail>(cardetails);
             // Make and colour are upper-cased to match the picker entries, so both must be

@@ -16,6 +16,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Constant = BelviZa.Helpers.NorlelorRelated.Constant;
 
 namespace BelviZa {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -178,6 +178,28 @@ namespace BelviZa
 		}
 
 
+        /// <summary>
+        /// Picks a photo from the device, uploads it as the new profile picture and shows it. A
+        /// cancelled pick changes nothing.
+        /// </summary>
+        async void ProfileImageTapped(System.Object sender, System.EventArgs e)
+        {
+            var photo = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions()
+            {
+                PhotoSize = PhotoSize.Small,
+                CompressionQuality = 50,
+                MaxWidthHeight = 200
+            });
+            if (photo == null)
+                return;
+
+            AssignFileToModel(photo, "profile");
+            if (await driverHelper.SaveProfilePhotoAsync(profileImgViewModel))
+                MyProfileImage.Source = ImageSource.FromFile(photo.Path);
+            else
+                await DisplayAlert("ERROR!", "Profile Picture Uploading Failed! Please Contact Admin!", "OK");
+        }
+
         void Handle_Tapped(System.Object sender, System.EventArgs e)
         {
         }

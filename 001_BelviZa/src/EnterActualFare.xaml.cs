@@ -9,10 +9,10 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Constant = BelviZa.Helpers.NorlelorRelated.Constant;
 
 namespace BelviZa
 {
-	[XamlFilePath ("Controls\\Popups\\EnterActualFare.xaml")]
 	public partial class EnterAcualFare : PopupPage
 	{
 		DriverJobViewModel _driverJobViewModel;

@@ -1,5 +1,4 @@
 using BelviZa.Helpers.NorlelorRelated.ApiModel;
-using FFImageLoading.Svg.Forms;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using System;

@@ -11,6 +11,7 @@ using BelviZa.Services;
 using Acr.UserDialogs;
 using Newtonsoft.Json;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Application = Xamarin.Forms.Application;
 using CarTypeImage = BelviZa.Helpers.NorlelorRelated.Constant.CarTypeImage;
 

@@ -146,7 +146,7 @@ namespace BelviZa
 
             // The page is re-enabled before the registration page is pushed.
             this.IsEnabled = true; 
-            await Navigation.PushModalAsync(new NavigationPage(new ReqistrationMainPage()));
+            await Navigation.PushModalAsync(new NavigationPage(new SignUpDriver()));
             this.IsEnabled = true; 
 
         }

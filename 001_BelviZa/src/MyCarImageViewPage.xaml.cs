@@ -1,10 +1,6 @@
 using BelviZa.Helpers;
-using BelviZa.Helpers.API;
-using BelviZa.Helpers.API.ApiData;
 using BelviZa.Helpers.NorlelorRelated;
 using BelviZa.Helpers.NorlelorRelated.ApiModel;
-using BelviZa.Models.ApiResponse;
-using BelviZa.Res;
 using Plugin.FirebasePushNotification;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

@@ -2,6 +2,8 @@ using BelviZa.Helpers.NorlelorRelated;
 using BelviZa.Helpers.NorlelorRelated.ApiModel;
 using System;
 using System.Collections.Generic;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -49,6 +51,74 @@ namespace BelviZa
             }
 
           
+        }
+
+        private async void AddCar(object sender, EventArgs e)
+        {
+            try
+            {
+                var driverDetail = await driverHelper.GetDriverProfile();
+                // A missing profile or empty name stops here, before any camera prompt.
+                if (driverDetail == null || string.IsNullOrEmpty(driverDetail.Name))
+                {
+
+                    await DisplayAlert("ERROR!", "No Driver Data Found! Please Login Again.", "Thanks!");
+                    return;
+                }
+
+
+                // Fewer than three cars lets the driver go on to registration; three or more shows
+                // the limit warning.
+                if (driverDetail.CarsList != null && driverDetail.CarsList.Count < 3)
+                {
+                    var getStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
+                    if (getStatus !=
+                        PermissionStatus.Granted)
+                    {
+                        // The explanation shows only when the platform asks for one, and always
+                        // before the request.
+                        if (await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission
+                            .Camera))
+                        {
+                            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Need Camera!",
+                                "We need that permission to serve you better",
+                                "Thanks");
+                        }
+
+                        var results =
+                            await CrossPermissions.Current.RequestPermissionsAsync(new[]
+                                {Permission.Camera});
+                        // The user's answer replaces the checked status, so the Granted test below
+                        // sees the outcome of this request.
+                        getStatus = results[
+                            Permission.Camera];
+                    }
+
+
+                    if (getStatus == PermissionStatus.Granted)
+                    {
+                        await Navigation.PushModalAsync(new CarRegistrationPage());
+                    }
+                    else if (getStatus != PermissionStatus.Unknown)
+                    {
+                        // Unknown falls through silently; only a definite non-granted answer shows
+                        // this alert.
+                        await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(
+                            "Camera Permission Denied!",
+                            "Can not proceed, try again.",
+                            "Thanks");
+                    }
+                }
+                else
+                {
+                    await DisplayAlert("WARNING!", "You have reached the maximum car limit!",
+                        "Thanks!");
+                }
+            }
+            catch (Exception ex)
+            {
+                // ignored
+            }
         }
 
         private async void btnGoBack(object sender, EventArgs e)

@@ -3,7 +3,6 @@ using Rg.Plugins.Popup.Pages;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamanimation;
 
 namespace BelviZa
 {

@@ -9,7 +9,7 @@ namespace BelviZa.Services
 {
 	public class FirebaseCloudMessagingApiService : IFirebaseCloudMessagingApiService
 	{
-		private const string ApiBaseAddress = "https://fcm.googleapis.com";
+		private string ApiBaseAddress = AppSettingsManager.Settings["FcmApiUrl"];
 		/// <summary>
 		/// The whole value, including its "key=" prefix, is the Authorization header sent with each
 		/// request.

@@ -13,7 +13,7 @@ namespace BelviZa.Helpers.NorlelorRelated.ApiModel
     /// <summary>
     /// One wallet entry for a booking, seen from the driver named by CurrentDriverType.
     /// </summary>
-    public class DriverWalletTransactionViewModel
+    public partial class DriverWalletTransactionViewModel
     {
        public int DriverWalletTransactionId  { get; set; }
        public int BookingId { get; set; }

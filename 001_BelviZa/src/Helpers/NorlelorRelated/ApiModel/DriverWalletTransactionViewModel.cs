@@ -6,7 +6,7 @@ namespace BelviZa.Helpers.NorlelorRelated.ApiModel
     /// One wallet entry in the transaction list; TotalBalance is carried on each row next to its
     /// Amount.
     /// </summary>
-    public class DriverWalletTransactionViewModel
+    public partial class DriverWalletTransactionViewModel
     {
         public long Id{ get; set; }
         public long TransactionNumber { get; set; }
