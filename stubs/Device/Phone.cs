@@ -1,3 +1,4 @@
+// Device stand-in: the phone that takes the place of a real device: its commands, dialogs and page events.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,3 +1,4 @@
+// Device stand-in: the Xamarin.Forms platform services that a real device's platform would supply.
 using System;
 using System.Collections.Generic;
 using System.IO;

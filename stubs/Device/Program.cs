@@ -1,3 +1,4 @@
+// Device stand-in: the console phone's entry point, one command a line on standard input.
 using System;
 using System.IO;
 using Xamarin.Forms;

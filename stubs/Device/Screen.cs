@@ -1,3 +1,4 @@
+// Device stand-in: the phone's screen: what it shows, and the user's taps, typing and picks.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

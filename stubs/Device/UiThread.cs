@@ -1,3 +1,4 @@
+// Device stand-in: the phone's one UI thread, with its SynchronizationContext.
 using System;
 using System.Collections.Generic;
 using System.Threading;
