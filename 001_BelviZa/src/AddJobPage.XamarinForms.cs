@@ -294,7 +294,7 @@ namespace BelviZa {
                 return;
             }
 
-            if (String.IsNullOrEmpty(driverBookingViewModel.Fare.ToString())) {
+            if (String.IsNullOrEmpty(txtFare.Text)) {
                 await DisplayAlert("Fare Is Required!", "Please enter a fare for this trip.", "Thank you");
                 txtFare.Focus();
                 return;
@@ -341,11 +341,10 @@ namespace BelviZa {
 
         private void CarTypePicker_SelectedIndexChanged(object sender, EventArgs e) {
             if(CarTypePicker.SelectedIndex != -1 && !string.IsNullOrEmpty(CarTypePicker.SelectedItem.ToString())) {
-                // The stored ID is the CarTypeId of the CarTypeList entry at the picker's index,
-                // plus one. For example, index 1 with a CarTypeId of 2 stores 3. The picker was
-                // filled without the entries whose code is ct001, so keep this in step with
+                // The stored ID is the CarTypeId of the chosen entry. The picker was filled
+                // without the entries whose code is ct001, so keep this in step with
                 // GetPredefinedInfo.
-                driverBookingViewModel.CarTypeID = (bookingPreDefinedInfo.CarTypeList[CarTypePicker.SelectedIndex].CarTypeId) + 1;
+                driverBookingViewModel.CarTypeID = bookingPreDefinedInfo.CarTypeList.Where(c => !c.Code.Equals("ct001", StringComparison.OrdinalIgnoreCase)).ElementAt(CarTypePicker.SelectedIndex).CarTypeId;
                 slectedCarType = CarTypePicker.SelectedItem.ToString();
             }else
                 CarTypePicker.SelectedIndex = -1; //Choose the nil value

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using UXDivers.Grial;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -21,6 +22,7 @@ namespace BelviZa
         private ObservableCollection<DriverJobViewModel> bjn;
         private BookingPreDefinedInfo bookingPreDefinedInfo;
         private DriverProfileViewModel driverProfileViewModelData;
+        private Task profileLoaded;
         private bool bNewPush;
 
         public ObservableCollection<DriverJobViewModel> GetjobDataList
@@ -45,9 +47,10 @@ namespace BelviZa
             InitializeComponent();
             driverHelper = new DriverHelper();
             NorlelorGlobalClass.API_BaseURL = AppSettingsManager.Settings["Service"];
-            // These loaders are async void and are not awaited. The profile, the predefined info
-            // and the job lists fill in whatever order their calls finish.
-            GetDriverProfileDataAsync();
+            // These loaders are not awaited. The profile, the predefined info and the job lists
+            // fill in whatever order their calls finish; the lists that filter on this driver
+            // wait for profileLoaded first.
+            profileLoaded = GetDriverProfileDataAsync();
             GetAllNewJobsDataAsync();
             GetPredefinedInfo();
 
@@ -154,7 +157,7 @@ namespace BelviZa
             bookingPreDefinedInfo = await driverHelper.GetAllPredefinedInfo();
         }
 
-        private async void GetDriverProfileDataAsync()
+        private async Task GetDriverProfileDataAsync()
         {
             driverProfileViewModelData = await driverHelper.GetDriverProfile();
         }
@@ -221,11 +224,10 @@ namespace BelviZa
                 {
                     ListAllJobs.ItemsSource = null;
 
-                    // This reads driverProfileViewModelData.DriverId, which
-                    // GetDriverProfileDataAsync fills without being awaited. If that value is
-                    // still null when the jobs arrive, the throw is caught below and the list is
-                    // cleared. The job's own ActualDriverID being null also throws, since Equals
-                    // is called on it.
+                    // This reads driverProfileViewModelData.DriverId, so it waits for the profile
+                    // that the constructor started loading. If the profile could not be loaded,
+                    // the throw is caught below and the list is cleared.
+                    await profileLoaded;
                     var data = GetjobDataList.Where(e => e.ActualDriverID.Equals(driverProfileViewModelData.DriverId)).ToList();
                     data = data.Where(e =>
                             e.BookingStatusCode.Equals(BookingStatus.SB02.StatusCode, StringComparison.OrdinalIgnoreCase) ||
@@ -287,6 +289,7 @@ namespace BelviZa
         private async void GetAllPendingJobsDataAsync()
         {
             var driverJobViewModelList = await driverHelper.GetDriverAllJobs();
+            await profileLoaded;
             ListPendingJobs.ItemsSource = null;
 
             if (driverJobViewModelList != null)
@@ -311,6 +314,7 @@ namespace BelviZa
         private async void GetAllAssignedJobsDataAsync()
         {
             var driverJobViewModelList = await driverHelper.GetDriverAllJobs();
+            await profileLoaded;
             ListAssignedJobs.ItemsSource = null;
 
             if (driverJobViewModelList != null)

@@ -101,6 +101,8 @@ namespace Device
                     return $"image{name}: {Source(image.Source)}{tap}";
                 case CachedImage cachedImage:
                     return $"image{name}: {Source(cachedImage.Source)}{tap}";
+                case WebView web:
+                    return $"web{name}: {(web.Source as UrlWebViewSource)?.Url}";
                 case ActivityIndicator indicator:
                     return indicator.IsRunning ? $"activity{name}: running" : null;
                 case Xamarin.Forms.ListView list:
@@ -267,9 +269,12 @@ namespace Device
             }
         }
 
+        /// <summary>The list is found by its x:Name; a list without one (shown as "list:") by any other word, e.g. "list".</summary>
         public void Select(string listName, string row)
         {
-            var list = Find<Xamarin.Forms.ListView>(listName);
+            var lists = elements.OfType<Xamarin.Forms.ListView>().ToList();
+            var list = lists.FirstOrDefault(l => l.StyleId == listName) ?? lists.FirstOrDefault(l => string.IsNullOrEmpty(l.StyleId))
+                ?? throw new ScreenException($"not on the screen: {listName}");
             var cells = rows.Keys.Where(c => c.Parent == list).ToList();
             var cell = int.TryParse(row, out var index) && index >= 0 && index < cells.Count ? cells[index]
                 : cells.FirstOrDefault(c => elements.Where(e => e == c || Ancestors(e).Contains(c)).Any(e => string.Equals(Caption(e)?.Trim(), row, StringComparison.OrdinalIgnoreCase)))
