@@ -84,9 +84,9 @@ namespace BelviZa {
                     SelectedCarID = carSelected.CarId
                 };
 
-                // A null result means the status change to SB05 was rejected or failed; the job
-                // list is then stale, so the driver is sent back to refresh it.
-                if (await driverHelper.PostDataBookingProcessAction(bookingActionExecutionViewModel) != null) {
+                // Anything but a "Success" reply means the status change to SB05 was rejected or
+                // failed; the job list is then stale, so the driver is sent back to refresh it.
+                if ((await driverHelper.PostDataBookingProcessAction(bookingActionExecutionViewModel))?.HttpStatus == "Success") {
 
                     await driverHelper.GetDriverAllJobs();
                     // Not awaited, so the passenger push runs alongside the popup close and

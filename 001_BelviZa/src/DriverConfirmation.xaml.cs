@@ -16,11 +16,22 @@ namespace BelviZa
 		}
 
 		/// <summary>
-		/// YES, NO and the close icon all call this; none records an answer.
+		/// Raised when the driver answers YES.
+		/// </summary>
+		public event EventHandler Confirmed;
+
+		/// <summary>
+		/// NO and the close icon call this; YES calls it after raising Confirmed.
 		/// </summary>
 		void OnClose(object sender, EventArgs e)
 		{
 			PopupNavigation.Instance.PopAsync(true);
+		}
+
+		void OnYes(object sender, EventArgs e)
+		{
+			Confirmed?.Invoke(this, EventArgs.Empty);
+			OnClose(sender, e);
 		}
 	}
 }

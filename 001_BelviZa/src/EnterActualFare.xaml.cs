@@ -75,8 +75,9 @@ namespace BelviZa
                 };
 
                 var confirmFareResult = await driverHelper.PostDataBookingProcessAction(bookingActionExecutionViewModel);
-                // On a null result the popup stays open, no push is sent and no message is shown.
-                if (confirmFareResult != null)
+                // Unless the reply says "Success", the popup stays open, no push is sent and no
+                // message is shown.
+                if (confirmFareResult?.HttpStatus == "Success")
                 {
                     // Not awaited, so the popup closes while the Android and iOS messages are
                     // still being sent.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using BelviZa.Helpers.NorlelorRelated;
@@ -66,11 +67,9 @@ namespace BelviZa
             SetCarOptions(_bookingPreDefinedInfo);
             if (incomingJobViewModel.CarTypeID != null && incomingJobViewModel.CarTypeID > 0)
             {
-                // Car type IDs are assumed to be 1-based and in the same order as CarTypeList, so
-                // ID n uses the n-th option. For example, CarTypeID 3 reads CarOptions[2]. If no
-                // predefined info was passed, CarOptions is empty and this lookup has no entry to
-                // read.
-                CarTypeImageForBooking.Source = ImageSource.FromFile(CarOptions[(int)incomingJobViewModel.CarTypeID - 1].Image);
+                // The image is the one of the option whose CarTypeId is the job's. If no predefined
+                // info was passed, CarOptions is empty and this lookup has no entry to read.
+                CarTypeImageForBooking.Source = ImageSource.FromFile(CarOptions.First(c => c.CarTypeId == incomingJobViewModel.CarTypeID).Image);
             }
             // Both calls are async void and are not awaited, so the constructor returns before
             // their results arrive. Until GetLatestBalance finishes, DriverEnoughBalance stays

@@ -126,8 +126,8 @@ namespace BelviZa
 
         #region SendPushToAssignDriver
         /// <summary>
-        /// Sends two FCM messages per friend, one data-only and one with a notification block. Both
-        /// use a topic condition that needs both the 'android' topic and
+        /// Sends two FCM messages per friend, one data-only to the 'android' topic and one with a
+        /// notification block to the 'ios' topic. Each condition also needs
         /// 'driver_&lt;FriendSubscriptionId&gt;', e.g. 'driver_42' for id 42.
         /// </summary>
         private async Task SendPushToAssignDriver(DriverSearchViewModel friendsData, DriverJobViewModel driverJobViewModel)
@@ -210,7 +210,7 @@ namespace BelviZa
                     },
                     {
                         "condition",
-                        $"'android' in topics && 'driver_{friendsData.FriendSubscriptionId}' in topics"
+                        $"'ios' in topics && 'driver_{friendsData.FriendSubscriptionId}' in topics"
                     }
                 });
                 if (!AndroidResponse.IsSuccessStatusCode)

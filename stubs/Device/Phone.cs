@@ -125,6 +125,14 @@ namespace Device
         {
             if (app != null)
                 ui.Run(() => app.SendSleepAsync().Wait());
+            // The app's process ends with the phone: its popups, push handlers and location listener go with it.
+            ui.Run(() =>
+            {
+                while (PopupNavigation.Instance.PopupStack.Count > 0)
+                    PopupNavigation.Instance.PopAsync();
+            });
+            ((FirebasePushNotificationManager)CrossFirebasePushNotification.Current).Reset();
+            ((Plugin.Geolocator.GeolocatorImplementation)Plugin.Geolocator.CrossGeolocator.Current).Reset();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
@@ -180,6 +188,12 @@ namespace Device
                     break;
                 case "network":
                     Hardware.Network = rest == "off" ? NetworkAccess.None : NetworkAccess.Internet;
+                    break;
+                case "sleep":
+                    app.SendSleep();
+                    break;
+                case "wake":
+                    app.SendResume();
                     break;
                 default:
                     throw new ScreenException("unknown command: " + verb);

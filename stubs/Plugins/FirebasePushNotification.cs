@@ -72,6 +72,15 @@ namespace Plugin.FirebasePushNotification
             OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs(data));
             OnNotificationOpened?.Invoke(this, new FirebasePushNotificationResponseEventArgs(data));
         }
+
+        /// <summary>Not in the package: the app's process ends, and with it its handlers and topics.</summary>
+        public void Reset()
+        {
+            topics.Clear();
+            OnNotificationReceived = null;
+            OnNotificationOpened = null;
+            OnNotificationAction = null;
+        }
     }
 
     public static class CrossFirebasePushNotification

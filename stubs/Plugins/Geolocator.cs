@@ -84,6 +84,13 @@ namespace Plugin.Geolocator
             return Task.FromResult(true);
         }
 
+        /// <summary>Not in the package: the app's process ends, and with it its listener.</summary>
+        public void Reset()
+        {
+            StopListeningAsync();
+            PositionChanged = null;
+        }
+
         void OnGpsMoved() => PositionChanged?.Invoke(this, new PositionEventArgs(new Position(Hardware.Gps.Latitude, Hardware.Gps.Longitude)));
     }
 

@@ -53,7 +53,7 @@ namespace Server
             {
                 var d = ctx.Me();
                 return Json(store.Bookings.Where(b => b.DefaultDriverId == d.Id || b.ActualDriverId == d.Id).OrderByDescending(b => b.BookingDateTime)
-                    .Select(b => store.Job(b, store.Invitations.LastOrDefault(i => i.BookingId == b.BookingId && i.InviteeId == d.Id))).ToList());
+                    .Select(b => store.Job(b, store.Invitations.LastOrDefault(i => i.BookingId == b.BookingId && (i.InviteeId == d.Id || i.InviterId == d.Id)))).ToList());
             });
 
             auth.MapGet("/api/driver/DriverJob/GetIncomingJob", (HttpContext ctx) =>
@@ -250,6 +250,12 @@ namespace Server
                     return Json(Reply("Failed", error), 400);
                 b.Paid = true;
                 store.Post(driver, b.Fare, store.PaymentOption(b.PaymentOptionId)?.Name ?? "Payment", "Trip payment", "Driver", b);
+                // Paying a trip with the customer on board completes it.
+                if (b.StatusCode == "SB07")
+                {
+                    b.StatusCode = "SB08";
+                    Complete(store, b);
+                }
                 return Json(Reply("Success", $"Payment of {b.Fare:0.00} for booking {b.ReferenceNo} received"));
             });
 
