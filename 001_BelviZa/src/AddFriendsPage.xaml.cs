@@ -65,7 +65,7 @@ namespace BelviZa
 
             // Only ticks in the current result list are saved. The checkboxes write Selected back
             // to these items through the TwoWay binding, and every search replaces this list.
-            foreach (var S in suggestion)
+            foreach (var S in suggestion ?? new List<DriverSearchViewModel>())
             {
                 if (S.Selected)
                 {

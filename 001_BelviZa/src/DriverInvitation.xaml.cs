@@ -1,6 +1,8 @@
 using System;
+using BelviZa.Helpers.NorlelorRelated;
 using UXDivers.Grial;
 
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -21,6 +23,32 @@ namespace BelviZa
         {
             // Assumes this page was opened with PushModalAsync.
             await Navigation.PopModalAsync();
+        }
+
+        /// <summary>
+        /// The driver tab's Share Link; answers as the home page's driver link does.
+        /// </summary>
+        async void BtnLinkShare_Clicked(object sender, EventArgs e)
+        {
+            await DisplayAlert("Coming Soon!", "Driver link share is coming soon!", "Thank you");
+        }
+
+        /// <summary>
+        /// The passenger tab's Share Link; shares as the home page's Invite tab does.
+        /// </summary>
+        async void BtnLinkSharePassenger_Clicked(object sender, EventArgs e)
+        {
+            BtnLinkSharePassenger.IsEnabled = false;
+            var getPassengerInvitation = await new DriverHelper().InvitePassenger();
+            if (getPassengerInvitation != null)
+            {
+                await Share.RequestAsync(new ShareTextRequest
+                {
+                    Text = $"Referral code: {getPassengerInvitation.ReferenceNo}{"\n"}",
+                    Uri = $"NORLELOR Passenger App Download Link: {AppSettingsManager.Settings["PassengerLink"]}"
+                });
+            }
+            BtnLinkSharePassenger.IsEnabled = true;
         }
     }
 }

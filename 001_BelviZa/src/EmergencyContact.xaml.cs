@@ -26,7 +26,7 @@ namespace BelviZa
         }
         private async void GetEmergencyContactsDataAsync()
         {
-            GetContactData = await driverHelper.GetEmergencyContacts();
+            GetContactData = await driverHelper.GetEmergencyContacts() ?? new List<EmergencyContactViewModel>();
             // Clearing the source first makes the ListView drop its rows and rebuild them from the
             // newly fetched list.
             LstEmergencyContacts.ItemsSource = null;
@@ -105,7 +105,7 @@ namespace BelviZa
                 }
                 else
                 {
-                    await DisplayAlert("ERROR!", "Something went wrong!! Friend(s) NOT added!", "OK");
+                    await DisplayAlert("ERROR!", "Something went wrong!! Contact NOT removed!", "OK");
                 }
             }
         }

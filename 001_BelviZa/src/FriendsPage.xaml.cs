@@ -68,7 +68,7 @@ namespace BelviZa
             {
                 UserDialogs.Instance.ShowLoading("Just a moment...removing selected friend(s)...");
                 List<int> SelectedFriendID = new List<int>();
-                foreach (DriverSearchViewModel FriendList in GetFriendsDriverData)
+                foreach (DriverSearchViewModel FriendList in GetFriendsDriverData ?? new List<DriverSearchViewModel>())
                 {
                     if (FriendList.Selected)
                     {
@@ -95,7 +95,7 @@ namespace BelviZa
                     else
                     {
                         UserDialogs.Instance.HideLoading();
-                        await DisplayAlert("ERROR!", "Something went wrong!! Friend(s) NOT added!", "OK");
+                        await DisplayAlert("ERROR!", "Something went wrong!! Friend(s) NOT removed!", "OK");
                     }
                 }
                 
@@ -116,7 +116,7 @@ namespace BelviZa
         private void ChkFriendSelect_IsCheckedChanged(object sender, UXDivers.Grial.IsCheckedChangedEventArgs e)
         {
             int i = 0;
-            foreach (DriverSearchViewModel FriendList in GetFriendsDriverData)
+            foreach (DriverSearchViewModel FriendList in GetFriendsDriverData ?? new List<DriverSearchViewModel>())
             {
                 if (FriendList.Selected)
                 {
@@ -186,7 +186,7 @@ namespace BelviZa
                 // Every item in the current list is collected whether it is checked or not. The
                 // button is hidden while search results are shown, so this normally runs on the
                 // full list.
-                foreach (DriverSearchViewModel FriendList in GetFriendsDriverData)
+                foreach (DriverSearchViewModel FriendList in GetFriendsDriverData ?? new List<DriverSearchViewModel>())
                 {
                     SelectedFriendID.Add(FriendList.FriendID);                
                 }
@@ -207,7 +207,7 @@ namespace BelviZa
                     else
                     {
                         UserDialogs.Instance.HideLoading();
-                        await DisplayAlert("ERROR!", "Something went wrong!! Friend(s) NOT added!", "OK");
+                        await DisplayAlert("ERROR!", "Something went wrong!! Friend(s) NOT removed!", "OK");
                     }
                 }
 

@@ -63,6 +63,14 @@ namespace BelviZa
             await Navigation.PopModalAsync();
         }
 
+        private async void ListMyWallet_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            if (e.SelectedItem == null) return;
+            // Cleared so the same row can be chosen again; that re-raises this handler with null.
+            ListMyWallet.SelectedItem = null;
+            await Navigation.PushModalAsync(new MyWalletDetailsPage());
+        }
+
         private async void Withdraw_Clicked(object sender, EventArgs e)
         {
             await DisplayAlert("Coming Soon!", "This option will be available soon", "OK");

@@ -253,7 +253,7 @@ namespace Server
                 var d = ctx.Me();
                 var r = await Body<SearchRequest>(ctx.Request) ?? new SearchRequest();
                 var found = store.Drivers.Where(x => x.Id != d.Id && !d.Friends.Contains(x.Id) && Matches(r.SearchString, x.Name, x.NickName, x.Email, x.Phone))
-                    .OrderBy(x => x.Name).Skip(Math.Max(0, r.StartNumber));
+                    .OrderBy(x => x.Name).Skip(Math.Max(0, r.StartNumber - 1) * r.OffSetNumber); // StartNumber is the page (from 1), OffSetNumber the rows a page
                 return Json((r.OffSetNumber > 0 ? found.Take(r.OffSetNumber) : found).Select(x => Friend(store, x)).ToList());
             });
 
