@@ -21,7 +21,7 @@ namespace BelviZa
     {
       // Stores the item's text, either "Open Camera" or "Browse File" from the XAML list.
       _chooseOption = pickPhoto.SelectedItem.ToString();
-      Navigation.PopModalAsync();
+      OnClose(sender, e);
     }
 
     private void OnClose(object sender, EventArgs e)

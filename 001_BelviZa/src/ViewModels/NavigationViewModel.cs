@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace BelviZa
@@ -10,7 +11,7 @@ namespace BelviZa
     /// <summary>
     /// The items of a navigation list page, read from the embedded Data/Navigation.json under the
     /// page's file name (e.g. "NavigationListWithIconsPage.xaml"). Selecting an item opens its
-    /// page modally.
+    /// page modally, the photo picker as a popup.
     /// </summary>
     public class NavigationViewModel : INotifyPropertyChanged
     {
@@ -56,9 +57,16 @@ namespace BelviZa
         async void Open(NavigationItemData item)
         {
             // Page names the class in this assembly's BelviZa namespace; it needs a parameterless
-            // constructor.
-            var page = (Page)Activator.CreateInstance(typeof(NavigationViewModel).Assembly.GetType("BelviZa." + item.Page, true));
-            await (_navigation ?? Application.Current.MainPage.Navigation).PushModalAsync(page);
+            // constructor, except the photo picker: a popup whose constructor takes the chosen
+            // option by ref.
+            var type = typeof(NavigationViewModel).Assembly.GetType("BelviZa." + item.Page, true);
+            if (type == typeof(PhotoPicker))
+            {
+                string chooseOption = null;
+                await PopupNavigation.Instance.PushAsync(new PhotoPicker(ref chooseOption));
+            }
+            else
+                await (_navigation ?? Application.Current.MainPage.Navigation).PushModalAsync((Page)Activator.CreateInstance(type));
             // Cleared so that the same row can be chosen again after coming back.
             SelectedItem = null;
         }

@@ -26,6 +26,14 @@ namespace BelviZa
         public static readonly BindableProperty ButtonBackgroundColorProperty =
             BindableProperty.Create(nameof(ButtonBackgroundColor), typeof(Color), typeof(WalkthroughStepPage), Color.Default);
 
+        /// <summary>
+        /// The step's close icon takes its style, IconCloseLabelStyle, from the dialogs' resources.
+        /// </summary>
+        protected WalkthroughStepPage()
+        {
+            Resources = new DialogsResources();
+        }
+
         public string Header
         {
             get { return (string)GetValue(HeaderProperty); }
