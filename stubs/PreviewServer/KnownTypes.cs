@@ -52,6 +52,15 @@ namespace PreviewServer
         }
 
         /// <summary>
+        /// The assembly that holds the type named fullName, or null.
+        /// </summary>
+        public string AssemblyOf(string fullName)
+        {
+            lock (_lock)
+                return _types.Where(pair => pair.Value.ContainsKey(fullName)).Select(pair => pair.Key).FirstOrDefault();
+        }
+
+        /// <summary>
         /// The type named fullName in the assembly (any assembly when null); a name that is not
         /// found is tried again with the Extension suffix, as XAML allows for markup extensions.
         /// </summary>

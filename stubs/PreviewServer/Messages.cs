@@ -38,12 +38,50 @@ namespace PreviewServer
         public string xaml;
         public bool? xamlAffected;
         public string appXaml;
+        public string options;
         public bool? optionsAffected;
+        public string data;
         public bool? dataAffected;
+        public string resxData;
         public bool? resxAffected;
+        public Precondition[] pre;
+        public string[] bannedAssemblies;
+        public string[] dataWarns;
         public bool? statusOk;
         public int? issuesCount;
         public bool? isEmptyPage;
+    }
+
+    public class TypeRef
+    {
+        public string assembly;
+        public string typeName;
+    }
+
+    public class DerivedTypeCheck
+    {
+        public TypeRef derivedType;
+        public string notEmptyPropertyName;
+    }
+
+    /// <summary>
+    /// A check the player makes before it builds the page: the XAML declares the object under test
+    /// as the resource "TestObject", which must be assignable to typeCheck.
+    /// </summary>
+    public class Precondition
+    {
+        public string fileName;
+        public string absolutePath;
+        public string xaml;
+        public TypeRef typeCheck;
+        public DerivedTypeCheck[] derivedTypeChecks;
+    }
+
+    public class ResxLanguage
+    {
+        public string culture;
+        public bool isDefault;
+        public Dictionary<string, string> values;
     }
 
     public class GVersion

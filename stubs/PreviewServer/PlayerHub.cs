@@ -47,14 +47,21 @@ namespace PreviewServer
             await _target.SendTo(Clients.Caller);
         }
 
-        public void PlayerAssembliesReport(string json)
+        /// <summary>
+        /// The assemblies an update banned, now described: the target is judged again with them.
+        /// </summary>
+        public async Task PlayerAssembliesReport(string json)
         {
             _target.Types.Add(JsonConvert.DeserializeObject<AssemblyInformation>(json));
+            Console.WriteLine("Player assemblies: " + string.Join(", ", _target.Types.HeldAssemblies().Select(a => a.name)));
+            await _target.SendTo(Clients.Caller, false);
         }
 
         public bool ReportError(string report)
         {
             Console.WriteLine("Player error: " + report);
+            lock (_target.Reports)
+                _target.Reports.Add(report);
             return true;
         }
 
@@ -63,6 +70,8 @@ namespace PreviewServer
             Console.WriteLine("Player log:");
             foreach (var line in lines)
                 Console.WriteLine("  " + line);
+            lock (_target.Logs)
+                _target.Logs.Add(lines);
             return true;
         }
     }

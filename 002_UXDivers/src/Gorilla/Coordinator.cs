@@ -805,7 +805,7 @@ namespace UXDivers.Gorilla
                                     nav = (NavigationPage)Activator.CreateInstance(type);
                                     var push = nav.PushAsync(page);
                                     if (!push.IsCompleted)
-                                        push.RunSynchronously();
+                                        push.Forget();
                                 }
 
                                 page = nav;
@@ -1022,7 +1022,7 @@ namespace UXDivers.Gorilla
             catch (Exception exception)
             {
                 Logger.LogError(exception, "Issues occurred / Processing issues");
-                ProcessRuntimeException(SR.ParseTargetChangedPayloadError, exception).Forget();
+                ProcessRuntimeException(SR.ParseIssuesMessagePayloadError, exception).Forget();
                 GorillaCriticalException.ElevateIfCritical(exception);
             }
 
@@ -1047,7 +1047,7 @@ namespace UXDivers.Gorilla
                 catch (Exception exception)
                 {
                     Logger.LogError(exception, "Target update deserialization");
-                    ProcessRuntimeException(SR.ParseIssuesMessagePayloadError, exception).Forget();
+                    ProcessRuntimeException(SR.ParseTargetUpdatedPayloadError, exception).Forget();
                     GorillaCriticalException.ElevateIfCritical(exception);
                 }
             }
@@ -1075,11 +1075,12 @@ namespace UXDivers.Gorilla
         }
 
         /// <summary>
-        /// With no client specifics the current plan is left as it is. With specifics but no
-        /// mappings the plan is cleared. The context argument is not used.
+        /// The plan is cleared unless this player's client specifics have mappings. The context
+        /// argument is not used.
         /// </summary>
         private void UpdateTransformationPlan(TransformationContext context)
         {
+            _transformPlan = null;
             var specifics = GetClientSpecifics();
 
             if (specifics != null)

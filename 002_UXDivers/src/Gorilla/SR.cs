@@ -15,7 +15,8 @@ namespace UXDivers.Gorilla
 		public const string PreviewResxDataDeserializationError = "Unable to read the resources (resx) data sent by the server.";
 		public const string PageRenderingError = "An error occurred while rendering the page.";
 		public const string ParseTargetChangedPayloadError = "Unable to process the target changed message sent by the server.";
-		public const string ParseIssuesMessagePayloadError = "Unable to process the message sent by the server.";
+		public const string ParseTargetUpdatedPayloadError = "Unable to process the target updated message sent by the server.";
+		public const string ParseIssuesMessagePayloadError = "Unable to process the issues message sent by the server.";
 		public const string IncompatibleServer = "The server speaks protocol version {0}; this player speaks version {1}.";
 		public const string RecommendationsTitle = "Recommendations";
 	}

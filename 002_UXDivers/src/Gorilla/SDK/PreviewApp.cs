@@ -122,7 +122,10 @@ namespace UXDivers.Gorilla.SDK
 			if (coordinator.CanShowCurrentPage)
 				layout.Children.Add(CreateButton("ShowPage", "Show page", coordinator.ShowCurrentPage));
 			layout.Children.Add(CreateButton("Settings", "Settings", PresentSettingsPage));
-			layout.Children.Add(CreateButton("Disconnect", "Disconnect", () => coordinator.Disconnect(true)));
+			if (coordinator.CommunicationStatus == BackendStatus.Disconnected)
+				layout.Children.Add(CreateButton("Connection", "Connection", PresentConnectionPage));
+			else
+				layout.Children.Add(CreateButton("Disconnect", "Disconnect", () => coordinator.Disconnect(true)));
 
 			_statusPage = new ContentPage { Title = "Status", Content = new ScrollView { Content = layout } };
 			SetMainPage(_statusPage);
