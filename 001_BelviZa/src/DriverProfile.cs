@@ -179,25 +179,11 @@ namespace BelviZa
 
 
         /// <summary>
-        /// Picks a photo from the device, uploads it as the new profile picture and shows it. A
-        /// cancelled pick changes nothing.
+        /// Opens the photo picker over the image; MyPhoto_SelectedIndexChanged uploads the chosen photo.
         /// </summary>
-        async void ProfileImageTapped(System.Object sender, System.EventArgs e)
+        void ProfileImageTapped(System.Object sender, System.EventArgs e)
         {
-            var photo = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions()
-            {
-                PhotoSize = PhotoSize.Small,
-                CompressionQuality = 50,
-                MaxWidthHeight = 200
-            });
-            if (photo == null)
-                return;
-
-            AssignFileToModel(photo, "profile");
-            if (await driverHelper.SaveProfilePhotoAsync(profileImgViewModel))
-                MyProfileImage.Source = ImageSource.FromFile(photo.Path);
-            else
-                await DisplayAlert("ERROR!", "Profile Picture Uploading Failed! Please Contact Admin!", "OK");
+            MyPhoto.Focus();
         }
 
         void Handle_Tapped(System.Object sender, System.EventArgs e)

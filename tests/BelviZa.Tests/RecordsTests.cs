@@ -36,11 +36,12 @@ namespace BelviZa.Tests
             {
                 var photo = Photo("profile");
                 s.Store.Car(1).Files["CarPhoto"] = new Server.StoredFile { FileName = "myvi.jpg", ContentType = "image/jpeg", Data = PhotoBytes };
-                var output = Open(s, "Driver Profile") + Do(s, "tap lblDriverPhone1", "photo " + photo, "tap MyProfileImage", "show");
+                var output = Open(s, "Driver Profile") + Do(s, "tap lblDriverPhone1", "photo " + photo, "tap MyProfileImage", "pick MyPhoto \"Browse File\"", "answer OK", "show");
                 Assert.Contains("dial: +60123456701", output);
                 Assert.Contains("label: faizal@norlelor.test", output);
                 Assert.Contains("image DefaultCarImg: StreamImageSource", output);
-                Assert.Contains("image MyProfileImage: " + photo, output);
+                Assert.Contains("alert: Great! | Your Profile picture is saved!", output);
+                Assert.Contains("image MyProfileImage: StreamImageSource", output);
                 Assert.Equal(PhotoBytes, s.Store.Driver(1).Files["ProfilePhoto"].Data);
 
                 output = Do(s, "tap \"Vehicle Details\"", "show");
