@@ -81,14 +81,14 @@ namespace Device
                 app.PropertyChanging += (s, e) =>
                 {
                     if (e.PropertyName == nameof(Application.MainPage))
-                        app.MainPage?.SendDisappearing();
+                        ((Application)s).MainPage?.SendDisappearing();
                 };
                 app.PropertyChanged += (s, e) =>
                 {
                     if (e.PropertyName == nameof(Application.MainPage))
                     {
-                        Print($"main page: {Describe(app.MainPage)}");
-                        Appear(app.MainPage);
+                        Print($"main page: {Describe(((Application)s).MainPage)}");
+                        Appear(((Application)s).MainPage);
                     }
                 };
                 Print($"main page: {Describe(app.MainPage)}");
