@@ -26,7 +26,7 @@ namespace BelviZa.Tests
         }
 
         /// <summary>Starts the app and signs in; returns once the home page shows and has had time to load what it needs.</summary>
-        static void Home(AppSession s, string email = "faizal@norlelor.test", string password = "Driver1!")
+        internal static void Home(AppSession s, string email = "faizal@norlelor.test", string password = "Driver1!")
         {
             s.Start();
             s.SignIn(email, password);
@@ -37,7 +37,7 @@ namespace BelviZa.Tests
         /// Runs each step, a command optionally followed by " => " and a text that it is waited for (the screen is
         /// looked at until that text shows or was printed); returns all that the phone printed and showed.
         /// </summary>
-        static string Go(AppSession s, params string[] steps)
+        internal static string Go(AppSession s, params string[] steps)
         {
             var output = "";
             foreach (var step in steps)

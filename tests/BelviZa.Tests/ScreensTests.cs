@@ -14,9 +14,8 @@ namespace BelviZa.Tests
         /// <summary>Signs in, opens the Menu tab and chooses each row in turn; returns what the phone printed.</summary>
         static string OpenFromMenu(AppSession s, params string[] rows)
         {
-            s.Start();
-            s.SignIn();
-            return s.Do(new[] { "wait 1000", "tap Menu" }.Concat(rows.Select(r => "select list " + r)).ToArray());
+            HomeTests.Home(s);
+            return s.Do(new[] { "tap Menu" }.Concat(rows.Select(r => "select list " + r)).ToArray());
         }
 
         [Theory]

@@ -132,8 +132,9 @@ namespace UXDivers.Gorilla.Tests
             {
                 s.Connect();
                 s.ShowWhen("Errors (1)");
+                s.Until(t => t.Reports.Count > 0);
                 Assert.Contains(s.Target.Reports, r => r.Contains("neither a Page nor a View"));
-                Assert.Contains("alert: Log | Log sent.", s.Do("tap Settings", "tap SendLog"));
+                Assert.Contains("alert: Log | Log sent.", s.ShowWhen("Log sent.", s.Do("tap Settings", "tap SendLog")));
                 Assert.NotEmpty(s.Target.Logs.Single());
             }
         }
@@ -145,11 +146,14 @@ namespace UXDivers.Gorilla.Tests
             using (var s = new PreviewSession(Folder(@"<Label Text=""x"" />", ("preview.json", options)), "Page.xaml"))
             {
                 Assert.Contains("\"Error\"", s.Connect() + s.ShowWhen("Error"));
-                s.Do("tap Status", "tap Disconnect", "tap Status", "tap ShowPage", "wait 500");
+                s.Do("tap Status", "tap Disconnect");
+                s.ShowWhen("ConnectionStatus: Disconnected");
+                s.Do("tap Status", "tap ShowPage", "wait 500");
                 var sent = s.Target.Reports.Count;
                 var offline = DateTime.UtcNow;
                 s.Do("tap Status", "tap Connection");
                 s.Connect();
+                s.Until(t => t.Reports.Count > sent);
                 Assert.Contains(s.Target.Reports.Skip(sent), r => JObject.Parse(r).Value<DateTime>("time") < offline);
             }
         }
@@ -162,7 +166,8 @@ namespace UXDivers.Gorilla.Tests
             {
                 s.Connect();
                 s.ShowWhen("Title: Awake");
-                Assert.Contains("ConnectionStatus: Disconnected", s.Do("sleep", "wait 500", "wake", "show"));
+                s.Do("sleep", "wait 500", "wake");
+                Assert.Contains("ConnectionStatus: Disconnected", s.ShowWhen("ConnectionStatus: Disconnected"));
                 s.Do("tap Connect");
                 Assert.Contains("Title: Awake", s.ShowWhen("Title: Awake"));
             }
@@ -174,8 +179,7 @@ namespace UXDivers.Gorilla.Tests
             var folder = Folder(@"<Label x:Name=""Title"" Text=""{Binding Name}"" />", ("Page.json", @"{ ""Name"": ""Ana"" }"));
             using (var s = new PreviewSession(folder, "Page.xaml"))
             {
-                var output = s.Connect() + s.Do("wait 1000");
-                Assert.Contains("alert: Recommendations | The sample data Page.json has no bindingContext.", output);
+                Assert.Contains("alert: Recommendations | The sample data Page.json has no bindingContext.", s.ShowWhen("alert: Recommendations", s.Connect()));
             }
         }
     }

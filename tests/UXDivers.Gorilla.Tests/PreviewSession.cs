@@ -42,13 +42,23 @@ namespace UXDivers.Gorilla.Tests
         /// <summary>Runs the commands one by one and returns all that the phone printed.</summary>
         public string Do(params string[] commands) => string.Concat(commands.Select(Phone.Do));
 
-        /// <summary>Waits (up to 20 s) until the screen shows the text, and returns the screen.</summary>
-        public string ShowWhen(string text)
+        /// <summary>
+        /// Waits (up to 20 s) until the screen shows the text, or the phone printed it, and returns that; the
+        /// output of the commands that started the work is given where the text may already be in it.
+        /// </summary>
+        public string ShowWhen(string text, string output = "")
         {
-            var screen = "";
+            var screen = output;
             for (var i = 0; i < 40 && !screen.Contains(text); i++)
                 screen = Do("wait 500", "show");
             return screen;
+        }
+
+        /// <summary>Lets the phone go on (up to 20 s) until the server holds what the player sent in the background.</summary>
+        public void Until(Func<Target, bool> received)
+        {
+            for (var i = 0; i < 40 && !received(Target); i++)
+                Do("wait 500");
         }
 
         static string Here([CallerFilePath] string path = null) => path;

@@ -32,7 +32,8 @@ namespace UXDivers.Gorilla.Tests
                 Assert.Contains("ConnectionStatus: Disconnected", s.Do("show"));
                 s.Connect();
                 s.ShowWhen("btnLogin");
-                var screen = s.Do("tap Status", "tap Disconnect", "wait 500", "show");
+                s.Do("tap Status", "tap Disconnect");
+                var screen = s.ShowWhen("ConnectionStatus: Disconnected");
                 Assert.Contains("Connect to the preview server", screen);
                 Assert.Contains("ConnectionStatus: Disconnected", screen);
             }
