@@ -18,6 +18,10 @@ namespace BelviZa
         {
             InitializeComponent();
             driverHelper = new DriverHelper();
+            // With no job given, an empty job and profile stand in, so the load and the search have a
+            // booking to name.
+            _driverJobViewModel = new DriverJobViewModel();
+            _driverProfileViewModelData = new DriverProfileViewModel();
             // The call is not awaited, so the page shows before the list fills; an empty result
             // only raises an alert.
             GetFriendsDataAsync();
