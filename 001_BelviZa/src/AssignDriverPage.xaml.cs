@@ -49,7 +49,7 @@ namespace BelviZa
         List<DriverSearchViewModel> GetFriendsDriverData = new List<DriverSearchViewModel>();
         /// <summary>
         /// Loads every matching friend for the booking with an empty search string and replaces the
-        /// list the tick and send handlers read.
+        /// list the tick and send handlers read; a failed load keeps the list they read before.
         /// </summary>
         async void GetFriendsDataAsync()
         {
@@ -59,7 +59,7 @@ namespace BelviZa
                 BookingID = _driverJobViewModel.BookingId,
             };
 
-            GetFriendsDriverData = await driverHelper.GetAssignFriendsDataAsync(d);
+            GetFriendsDriverData = await driverHelper.GetAssignFriendsDataAsync(d) ?? GetFriendsDriverData;
             if (GetFriendsDriverData != null && GetFriendsDriverData.Count > 0)
             {
                 lstFriends.ItemsSource = null;
@@ -173,7 +173,7 @@ namespace BelviZa
                     SearchData.BookingID = _driverJobViewModel.BookingId;
                 };
 
-                GetFriendsDriverData = await driverHelper.GetBookingInvitationFriendSearchDataAsync(SearchData);
+                GetFriendsDriverData = await driverHelper.GetBookingInvitationFriendSearchDataAsync(SearchData) ?? new List<DriverSearchViewModel>();
                 lstFriends.ItemsSource = GetFriendsDriverData;
                 lstFriends.IsVisible = true;
                 // Hidden so send-to-all never targets just the search results.

@@ -54,14 +54,13 @@ namespace BelviZa
 
         #region BtnConfirm_clicked event of introducer commission popup
         /// <summary>
-        /// Only null or empty text stops here. Any other text goes on to Convert.ToDecimal, which
-        /// parses with the current culture, e.g. "12.5" becomes 12.5 where '.' is the decimal
-        /// separator.
+        /// Empty text, or text that is not a number, stops here. A number is parsed with the
+        /// current culture, e.g. "12.5" becomes 12.5 where '.' is the decimal separator.
         /// </summary>
         async void BtnConfirm_Clicked(object sender, EventArgs e)
         {
             //Check Validation for Introducer Commission
-            if (string.IsNullOrEmpty(EnterCommission.Text))
+            if (string.IsNullOrEmpty(EnterCommission.Text) || !decimal.TryParse(EnterCommission.Text, out decimal commission))
             {
                 await DisplayAlert("Warning", "Please Enter Commission & Confirm!", "Thank you!");
                 EnterCommission.Focus();
@@ -77,7 +76,7 @@ namespace BelviZa
                 BookingId = _driverJobViewModel.BookingId,
                 SelectedFriendList = this._selectedFriend,
                 BookingInvitationType = Helpers.NorlelorRelated.Constant.BookingInvitationType.BIT02.Code,
-                DefaultDriverCommission = Convert.ToDecimal(EnterCommission.Text)
+                DefaultDriverCommission = commission
             };
 
             // One API call covers all selected friend IDs. Pushes are sent only after it returns a

@@ -187,6 +187,26 @@ namespace BelviZa.Tests
         }
 
         [Fact]
+        public void SendToAllAfterAFailedFriendsLookupWarnsAndACommissionThatIsNoNumberIsRefused()
+        {
+            using (var s = new AppSession())
+            {
+                Job(s, "SB03", null);
+                OpenJob(s, "Pending");
+                // With the network off the friends lookup fails, so Send to All finds nobody.
+                var output = Until(s, "alert: INFO!", "network off", "tap Assign Driver", "answer \"Thank you\"");
+                output += Until(s, "alert: WARNING!", "answer \"Thank you\"", "network on", "tap BtnSendToAll", "answer Yes");
+                Assert.Contains("alert: WARNING! | No friends have found to assign!", output);
+
+                output = Until(s, "Siti Aminah", "answer OK", "back", "tap Assign Driver", "show");
+                output += Until(s, "alert: Warning", "check chkFriendSelect on", "tap btnrAssignFriends", "type EnterCommission abc", "tap btnConfirm");
+                Assert.Contains("alert: Warning | Please Enter Commission & Confirm!", output);
+                Assert.DoesNotContain("crash:", output);
+                Assert.Empty(s.Store.Invitations);
+            }
+        }
+
+        [Fact]
         public void AnIncomingJobShowsTheImageOfItsOwnCarType()
         {
             using (var s = new AppSession())
