@@ -68,8 +68,8 @@ namespace BelviZa
             if (incomingJobViewModel.CarTypeID != null && incomingJobViewModel.CarTypeID > 0)
             {
                 // The image is the one of the option whose CarTypeId is the job's. If no predefined
-                // info was passed, CarOptions is empty and this lookup has no entry to read.
-                CarTypeImageForBooking.Source = ImageSource.FromFile(CarOptions.First(c => c.CarTypeId == incomingJobViewModel.CarTypeID).Image);
+                // info was passed, CarOptions is empty and the page shows no car image.
+                CarTypeImageForBooking.Source = ImageSource.FromFile(CarOptions.FirstOrDefault(c => c.CarTypeId == incomingJobViewModel.CarTypeID)?.Image);
             }
             // Both calls are async void and are not awaited, so the constructor returns before
             // their results arrive. Until GetLatestBalance finishes, DriverEnoughBalance stays

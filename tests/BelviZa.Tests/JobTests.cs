@@ -221,6 +221,22 @@ namespace BelviZa.Tests
         }
 
         [Fact]
+        public void AnIncomingJobOfACarTypeNoLongerOfferedStillOpens()
+        {
+            using (var s = new AppSession())
+            {
+                // The job's car type 1 is no longer among the car types, so the page has no image for it.
+                s.Store.CarTypes.RemoveAll(c => c.CarTypeId == 1);
+                Job(s, "SB03", null);
+                s.Store.Invitations.Add(new Server.Invitation { Id = 1, BookingId = 2, InviterId = 1, InviteeId = 2, TypeCode = "BIT02", StatusCode = "BIS01", Commission = 5 });
+
+                var output = OpenJob(s, "Incoming", email: "siti@norlelor.test", password: "Driver2!");
+                Assert.Contains("pushed modal: IncomingJobDetailPage", output);
+                Assert.DoesNotContain("crash:", output);
+            }
+        }
+
+        [Fact]
         public void AnOpenInvitationCanBeWithdrawn()
         {
             using (var s = new AppSession())
