@@ -38,8 +38,9 @@ namespace BelviZa
         }
         private async void GetFriendsDataAsync()
         {
-            GetFriendsDriverData = await driverHelper.GetFriendsDataAsync();
-            // When no data comes back, the count label and the list keep what they showed before.
+            GetFriendsDriverData = await driverHelper.GetFriendsDataAsync() ?? GetFriendsDriverData;
+            // When no data comes back, the list read before is kept, and the count label and the
+            // list show it again.
             if(GetFriendsDriverData!=null)
             {
                 lblTotalFriends.Text = GetFriendsDriverData.Count.ToString();

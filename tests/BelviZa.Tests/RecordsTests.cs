@@ -113,7 +113,7 @@ namespace BelviZa.Tests
         }
 
         [Fact]
-        public void AFailedRemovalSaysNotRemovedAndANullListCrashesNothing()
+        public void AFailedRemovalSaysNotRemovedAndAFailedReloadKeepsTheList()
         {
             using (var s = new AppSession())
             {
@@ -124,11 +124,12 @@ namespace BelviZa.Tests
                 var output = Do(s, "check CheckBoxSelectFreinds on", "tap btnrRemoveFriends", "answer Yes => alert: ERROR!");
                 Assert.Contains("alert: ERROR! | Something went wrong!! Friend(s) NOT removed!", output);
 
-                // A reload that fails leaves the old rows on screen with no list behind them.
+                // A reload that fails keeps the rows on screen and the list behind them.
+                s.Store.Driver(1).Friends.Add(2);
                 output = Do(s, "answer OK", "network off", "refresh lstFriends", "answer \"Thank you\"", "network on",
-                    "check CheckBoxSelectFreinds off", "tap BtnRemoveAll", "answer Yes");
-                Assert.Contains("alert: WARNING! | There is no friend to remove!", output);
-                Assert.DoesNotContain("crash:", output);
+                    "check CheckBoxSelectFreinds off", "tap BtnRemoveAll", "answer Yes => alert: Success!");
+                Assert.Contains("alert: Success! | 1 Friend(s) removed successfully!", output);
+                Assert.Empty(s.Store.Driver(1).Friends);
             }
         }
 
