@@ -87,10 +87,11 @@ namespace BelviZa
 			// nothing.
 			if (MyPhoto.SelectedIndex != -1 && !string.IsNullOrEmpty(MyPhoto.SelectedItem.ToString()))
             {
+                profileImgViewModel.UploadedFile = null;
                 await GetImageAsync(MyPhoto.SelectedItem.ToString(), "profile");
 
 				// GetImageAsync returns nothing, so success is read from the model, which is
-				// filled only by a completed pick.
+				// emptied above and filled only by a completed pick.
 				if (profileImgViewModel.UploadedFile == null)
 				{
 					await DisplayAlert("Warning!", "Please pick/take a Photo.", "OK");
