@@ -71,7 +71,7 @@ namespace BelviZa
         /// </summary>
         private async Task<string> ImgToBase64Convert(Plugin.Media.Abstractions.MediaFile file)
         {
-            Stream stream = file.GetStream();
+            using Stream stream = file.GetStream();
             byte[] bytes = new byte[stream.Length];
             await stream.ReadAsync(bytes, 0, (int)stream.Length);
             return Convert.ToBase64String(bytes);
