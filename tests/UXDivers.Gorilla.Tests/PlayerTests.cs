@@ -12,6 +12,15 @@ namespace UXDivers.Gorilla.Tests
     {
     }
 
+    /// <summary>A label class of an assembly that the player was not given, and one derived from it.</summary>
+    public class PlainLabel : Label
+    {
+    }
+
+    public class TitleLabel : PlainLabel
+    {
+    }
+
     /// <summary>
     /// The player's sessions share its process-wide state (the chosen culture): each test uses its own cultures.
     /// </summary>
@@ -99,6 +108,19 @@ namespace UXDivers.Gorilla.Tests
             {
                 s.Connect();
                 Assert.Contains(expected, s.ShowWhen(expected));
+            }
+        }
+
+        [Fact]
+        public void AProjectTypeMayDeriveFromAnAssemblyThatLoadsByName()
+        {
+            const string tests = @" xmlns:t=""clr-namespace:UXDivers.Gorilla.Tests;assembly=UXDivers.Gorilla.Tests""";
+            var template = $@"<t:PlainLabel{tests} xmlns:x=""http://schemas.microsoft.com/winfx/2009/xaml"" x:Class=""UXDivers.Gorilla.Tests.TitleLabel"" Text=""T"" />";
+            var folder = Folder($@"<Label x:Name=""Shown"" Text=""ok"" /><t:TitleLabel{tests} />", ("TitleLabel.xaml", template));
+            using (var s = new PreviewSession(folder, "Page.xaml"))
+            {
+                s.Connect();
+                Assert.Contains("label Shown", s.ShowWhen("label Shown"));
             }
         }
 

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Microsoft.AspNetCore.SignalR;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace UXDivers.Gorilla.Tests
@@ -78,6 +80,21 @@ namespace UXDivers.Gorilla.Tests
                 Assert.Contains("Page.xaml", screen);
                 File.WriteAllText(Path.Combine(folder, "Page.xaml"), Page(@"<Label x:Name=""Title"" Text=""Mended"" />"));
                 Assert.Contains("label Title: Mended", s.ShowWhen("Title: Mended"));
+            }
+        }
+
+        [Fact]
+        public void AnUpdateWithoutAnErrorListLeavesTheStatusPage()
+        {
+            var folder = Folder(@"<Label x:Name=""Title"" Text=""Fine"" >");
+            using (var s = new PreviewSession(folder, "Page.xaml"))
+            {
+                s.Connect();
+                s.ShowWhen("Errors (1)");
+                var update = new PreviewServer.Payload { targetId = 1000, processedFiles = new[] { s.Target.File }, xamlAffected = true, statusOk = true,
+                    xaml = @"<ContentPage xmlns=""http://xamarin.com/schemas/2014/forms""><Label Text=""Mended"" /></ContentPage>" };
+                s.Target.Hub.Clients.All.SendAsync("targetUpdated", JsonConvert.SerializeObject(update, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore })).Wait();
+                Assert.Contains("label: Mended", s.ShowWhen("label: Mended"));
             }
         }
     }

@@ -1410,9 +1410,9 @@ namespace UXDivers.Gorilla
                                 return;
 
                             case SwitchBackToPageBehavior.ErrorsCleared:
-                                // ErrorsCleared needs both the server's status flag and an empty
-                                // error list before going back to the page.
-                                if (!payload.statusOk || payload.errors.Length > 0) // still error on the buildings errors status page
+                                // ErrorsCleared needs both the server's status flag and no error
+                                // in the payload before going back to the page.
+                                if (!payload.statusOk || (payload.errors != null && payload.errors.Length > 0)) // still error on the buildings errors status page
                                     return;
                                 break;
 
@@ -1484,6 +1484,12 @@ namespace UXDivers.Gorilla
                 if (assemblyName == assembly.GetName().Name)
                     return assembly;
 
+            try
+            {
+                // A failed load gives null; the caller treats null as a failed precondition.
+                return Assembly.Load(new AssemblyName(assemblyName));
+            }
+            catch (Exception)
             {
                 {
                     var summary = string.Format("Failed verifing type precondition. Can't find assembly {0}.", assemblyName);
@@ -1493,15 +1499,6 @@ namespace UXDivers.Gorilla
                         payload.errors = AddRuntimeError(payload.errors, CreateIssue(summary, message, AreaXaml, ScopePlayer, payload.targetId, precondition.absolutePath));
                     }
                 }
-            }
-
-            try
-            {
-                // A failed load gives null; the caller treats null as a failed precondition.
-                return Assembly.Load(new AssemblyName(assemblyName));
-            }
-            catch (Exception)
-            {
                 return null;
             }
         }
