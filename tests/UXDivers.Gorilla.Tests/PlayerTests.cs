@@ -130,7 +130,7 @@ namespace UXDivers.Gorilla.Tests
             var folder = Folder(@"<Image x:Name=""Logo"" Source=""{Binding Photo}"" BackgroundColor=""Red"" />",
                 ("Strings.resx", Resx("Hello")), ("Strings.fr.resx", Resx("Bonjour")),
                 ("Page.json", @"{ ""bindingContext"": { ""Photo"": ""missing.png"" }, ""cultures"": { ""fr"": { ""Photo"": ""logo.png"" } } }"));
-            File.WriteAllBytes(Path.Combine(folder, "logo.png"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVQI12P48ePHfwAJZAPMMqYE6wAAAABJRU5ErkJggg=="));
+            File.WriteAllBytes(Path.Combine(folder, "logo.png"), Png);
             using (var s = new PreviewSession(folder, "Page.xaml"))
             {
                 s.Connect();
@@ -142,6 +142,25 @@ namespace UXDivers.Gorilla.Tests
                 Assert.Equal(Color.Red, Logo().BackgroundColor);
             }
         }
+
+        [Fact]
+        public void AFailedImageIsTriedAgainAfterTheSlotHadNoImage()
+        {
+            var folder = Folder(@"<Image x:Name=""Logo"" Source=""{Binding Photo}"" />",
+                ("Strings.resx", Resx("Hello")), ("Strings.it.resx", Resx("Ciao")),
+                ("Page.json", @"{ ""bindingContext"": { ""Photo"": null }, ""cultures"": { ""it"": { ""Photo"": ""late.png"" } } }"));
+            using (var s = new PreviewSession(folder, "Page.xaml"))
+            {
+                s.Connect();
+                s.ShowWhen("error-image");
+                s.Do("tap Settings", "pick Culture it", "tap ShowPage", "tap Settings", "pick Culture default", "tap ShowPage");
+                File.WriteAllBytes(Path.Combine(folder, "late.png"), Png);
+                s.Do("tap Settings", "pick Culture it", "tap ShowPage");
+                Assert.DoesNotContain("error-image", s.ShowWhen("FFImageLoading"));
+            }
+        }
+
+        static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVQI12P48ePHfwAJZAPMMqYE6wAAAABJRU5ErkJggg==");
 
         static Image Logo() => ((ContentPage)Application.Current.MainPage).Content.LogicalChildren.OfType<Image>().Single();
 

@@ -186,6 +186,7 @@ namespace UXDivers.Gorilla
 			else if (source != null)
 			{
 				ImageProperties.CancelAnyActiveDownloadTaskFor(imageHolder, index);
+				ImageProperties.SetLastLoadedImageName(imageHolder, index, null);
 				Device.BeginInvokeOnMainThread(() => ShowImage(imageHolder, index, source));
 			}
 			else
@@ -268,10 +269,10 @@ namespace UXDivers.Gorilla
 		{
 			// The guard keeps repeated errors from saving the grey error background as the
 			// "original" colour.
+			ImageProperties.SetLastLoadedImageName(imageHolder, index, null);
 			if (!ImageProperties.GetErrorOccurred(imageHolder, index))
 			{
 				ImageProperties.SetErrorOccurred(imageHolder, index, true);
-				ImageProperties.SetLastLoadedImageName(imageHolder, index, null);
 				
 				SetImageProperty(imageHolder, index, ErrorImage.GetErrorImagePath());
 
