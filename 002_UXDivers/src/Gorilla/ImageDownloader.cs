@@ -228,8 +228,9 @@ namespace UXDivers.Gorilla
 				Logger.LogVerbose("[Img] Image '{0}' processing finished.", name);
 			}
 			// Finish runs after both success and error, so the slot's active task is cleared in
-			// either case.
-			ImageProperties.SetActiveDownloadTask(imageHolder, index, null);
+			// either case, unless a newer download has taken its place.
+			if (ImageProperties.GetActiveDownloadTask(imageHolder, index) == sw)
+				ImageProperties.SetActiveDownloadTask(imageHolder, index, null);
 		}
 
 		private static void ShowImage(VisualElement imageHolder, int index, string path)

@@ -94,7 +94,7 @@ namespace UXDivers.Types
 			// Assumes every TypeInformation passed in is this implementation; any other subtype
 			// makes the cast throw.
 			var o = (TypeInformationImpl)other;
-			return _type == o._type || _type.IsSubclassOf (o._type);
+			return _type != null && o._type != null && (_type == o._type || _type.IsSubclassOf (o._type));
 		}
 
 	}
