@@ -24,6 +24,7 @@ namespace BelviZa
         private DriverProfileViewModel driverProfileViewModelData;
         private Task profileLoaded;
         private bool bNewPush;
+        private static FirebasePushNotificationResponseEventHandler notificationOpened;
 
         public ObservableCollection<DriverJobViewModel> GetjobDataList
         {
@@ -54,9 +55,11 @@ namespace BelviZa
             GetAllNewJobsDataAsync();
             GetPredefinedInfo();
 
-            // The handlers are attached in the constructor, so each new instance of this page adds
-            // another one to the shared CrossFirebasePushNotification.Current.
-            CrossFirebasePushNotification.Current.OnNotificationOpened += async (s, p) =>
+            // The handlers are attached in the constructor. Each new instance of this page first
+            // removes the opened handler of the previous one from the shared
+            // CrossFirebasePushNotification.Current, so one notification opens one page.
+            CrossFirebasePushNotification.Current.OnNotificationOpened -= notificationOpened;
+            CrossFirebasePushNotification.Current.OnNotificationOpened += notificationOpened = async (s, p) =>
             {
                 if (p.Data.ContainsKey("action") && p.Data["action"].Equals("bookingrequest"))
                 {

@@ -290,11 +290,27 @@ namespace BelviZa.Tests
             using (var s = new AppSession())
             {
                 SignIn(s);
-                var output = Until(s, "label: BK0001", "wait 300", "push action=bookingrequest booking_id=BK0001 pickup=\"Petronas Twin Towers\" destination=\"KL Sentral\" BookingDateTime=2027-01-05T09:30:00 passenger=\"Nurul Huda\" driver=\"Ahmad Faizal\" notes=none payment=Cash", "show");
+                var output = Until(s, "label: BK0001", "wait 300", BookingRequest, "show");
 
                 Assert.Contains("pushed modal: JobDetailPage", output);
                 Assert.Contains("label: BK0001", output);
                 Assert.Contains("button BtnConfirm: [Acknowledge]", output);
+            }
+        }
+
+        const string BookingRequest = "push action=bookingrequest booking_id=BK0001 pickup=\"Petronas Twin Towers\" destination=\"KL Sentral\" BookingDateTime=2027-01-05T09:30:00 passenger=\"Nurul Huda\" driver=\"Ahmad Faizal\" notes=none payment=Cash";
+
+        [Fact]
+        public void AfterSigningOutAndInAgainANotificationOpensTheJobOnce()
+        {
+            using (var s = new AppSession())
+            {
+                SignIn(s);
+                Until(s, "popped modal: TabControlCustomSamplePage", "wait 300", "back");
+                Until(s, "pushed modal: TabControlCustomSamplePage", "tap btnLogin");
+                var output = Until(s, "label: BK0001", "wait 300", BookingRequest, "show") + s.Do("wait 500");
+
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "pushed modal: JobDetailPage"));
             }
         }
 
