@@ -298,10 +298,9 @@ namespace BelviZa
             if (driverJobViewModelList != null)
             {
                 // Pending means jobs where this driver is the default driver and no actual driver
-                // is set yet, with status SB02 or SB03. Unlike the My Job list, this method has no
-                // try/catch, so a job with a null DefaultDriverID throws out of the async void
-                // method.
-                var data = driverJobViewModelList.Where(e => e.DefaultDriverID.Equals(driverProfileViewModelData.DriverId)
+                // is set yet, with status SB02 or SB03. When the profile could not be loaded, no
+                // job matches and the list stays empty.
+                var data = driverJobViewModelList.Where(e => e.DefaultDriverID.Equals(driverProfileViewModelData?.DriverId)
                 && e.ActualDriverID is null).ToList();
                 data = data.Where(p => p.BookingStatusCode == BookingStatus.SB02.StatusCode || p.BookingStatusCode == BookingStatus.SB03.StatusCode).ToList();
                 ListPendingJobs.ItemsSource = data;
@@ -324,7 +323,7 @@ namespace BelviZa
             {
                 // Assigned means jobs where this driver is the default driver but someone else, or
                 // nobody, is the actual driver, with status SB04 to SB07.
-                IEnumerable<DriverJobViewModel> data = driverJobViewModelList.Where(e => e.DefaultDriverID.Equals(driverProfileViewModelData.DriverId) && e.ActualDriverID != driverProfileViewModelData.DriverId).ToList();
+                IEnumerable<DriverJobViewModel> data = driverJobViewModelList.Where(e => e.DefaultDriverID.Equals(driverProfileViewModelData?.DriverId) && e.ActualDriverID != driverProfileViewModelData.DriverId).ToList();
                 data = data.Where(p => p.BookingStatusCode == BookingStatus.SB04.StatusCode || p.BookingStatusCode == BookingStatus.SB05.StatusCode || p.BookingStatusCode == BookingStatus.SB06.StatusCode 
                 || p.BookingStatusCode == BookingStatus.SB07.StatusCode);
                 ListAssignedJobs.ItemsSource = data;
