@@ -20,8 +20,8 @@ namespace BelviZa
             InitializeComponent();
 
             driverHelper = new DriverHelper();
-            // Neither load is awaited; the profile field stays null until this one completes, and
-            // selection reads it.
+            // Neither load is awaited; selection reads the profile field, which the car list's
+            // load also fills from the profile that it lists the cars of.
             GetDriverProfileDataAsync();
             GetCarDataAsync();
 
@@ -47,6 +47,7 @@ namespace BelviZa
             lstcars.ItemsSource = null;
             if (data != null)
             {
+                driverProfileViewModelData = data;
                 lstcars.ItemsSource = data.CarsList;
             }
 
