@@ -38,6 +38,8 @@ namespace Plugin.FirebasePushNotification.Abstractions
 
         void Subscribe(string topic);
 
+        void Unsubscribe(string[] topics);
+
         event FirebasePushNotificationDataEventHandler OnNotificationReceived;
 
         event FirebasePushNotificationResponseEventHandler OnNotificationOpened;
@@ -58,6 +60,11 @@ namespace Plugin.FirebasePushNotification
         {
             if (!topics.Contains(topic))
                 topics.Add(topic);
+        }
+
+        public void Unsubscribe(string[] topics)
+        {
+            this.topics.RemoveAll(t => Array.IndexOf(topics, t) >= 0);
         }
 
         public event FirebasePushNotificationDataEventHandler OnNotificationReceived;

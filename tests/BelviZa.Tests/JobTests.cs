@@ -315,6 +315,21 @@ namespace BelviZa.Tests
         }
 
         [Fact]
+        public void AnotherDriverSigningInLeavesThePreviousDriversNotifications()
+        {
+            using (var s = new AppSession())
+            {
+                SignIn(s);
+                Until(s, "popped modal: TabControlCustomSamplePage", "wait 300", "back");
+                Until(s, "pushed modal: TabControlCustomSamplePage", "type DriverEmail siti@norlelor.test", "type DriverPass Driver2!", "tap btnLogin");
+
+                var topics = Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current.SubscribedTopics;
+                Assert.Contains("driver_1002", topics);
+                Assert.DoesNotContain("driver_1001", topics);
+            }
+        }
+
+        [Fact]
         public async Task TrackingDrawsTheRouteAndMovesTheCar()
         {
             using (var s = new AppSession())

@@ -89,6 +89,7 @@ namespace BelviZa.Helpers.NorlelorRelated
                 // The topic name is "driver_" plus the subscription id; for example, id 42
                 // subscribes to "driver_42". The server must publish to exactly this format for
                 // alerts to arrive.
+                CrossFirebasePushNotification.Current.Unsubscribe(Array.FindAll(CrossFirebasePushNotification.Current.SubscribedTopics, s => s.StartsWith("driver_")));
                 CrossFirebasePushNotification.Current.Subscribe("driver_" + returnedModel.Subscriptionid);
 
                 return true;
@@ -1070,6 +1071,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
                 // Same topic format as registration, "driver_" plus id, so a driver who registers
                 // and then logs in ends up on the same topic.
+                CrossFirebasePushNotification.Current.Unsubscribe(Array.FindAll(CrossFirebasePushNotification.Current.SubscribedTopics, s => s.StartsWith("driver_")));
                 CrossFirebasePushNotification.Current.Subscribe("driver_" + result.Subscriptionid);
 
                 return true;
