@@ -214,7 +214,7 @@ namespace BelviZa
                     // 90 before it is stored.
                     var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                     {
-                        PhotoSize = PhotoSize.Medium,
+                        PhotoSize = PhotoSize.MaxWidthHeight,
                         CompressionQuality = 90,
                         MaxWidthHeight = 350
                     });

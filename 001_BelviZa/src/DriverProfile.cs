@@ -139,7 +139,7 @@ namespace BelviZa
 				{
 					var photo = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions()
 					{
-						PhotoSize = PhotoSize.Small,
+						PhotoSize = PhotoSize.MaxWidthHeight,
 						CompressionQuality = 50,
 						MaxWidthHeight = 200
 					});

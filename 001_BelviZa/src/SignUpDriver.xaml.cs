@@ -264,7 +264,7 @@ namespace BelviZa
                     // longer side.
                     var galleryFile = await Plugin.Media.CrossMedia.Current.PickPhotoAsync(new Plugin.Media.Abstractions.PickMediaOptions()
                     {
-                        PhotoSize = Plugin.Media.Abstractions.PhotoSize.Small,
+                        PhotoSize = Plugin.Media.Abstractions.PhotoSize.MaxWidthHeight,
                         CompressionQuality = 90,
                         MaxWidthHeight = 350,
                     });

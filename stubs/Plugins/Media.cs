@@ -10,7 +10,8 @@ namespace Plugin.Media.Abstractions
     public enum PhotoSize
     {
         Small,
-        Medium
+        Medium,
+        MaxWidthHeight
     }
 
     public enum CameraDevice

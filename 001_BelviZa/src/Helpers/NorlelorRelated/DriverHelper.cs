@@ -1316,7 +1316,7 @@ namespace BelviZa.Helpers.NorlelorRelated
                 Directory = "NORLELOR",
                 SaveToAlbum = true,
                 CompressionQuality = 90,
-                PhotoSize = Plugin.Media.Abstractions.PhotoSize.Medium,
+                PhotoSize = Plugin.Media.Abstractions.PhotoSize.MaxWidthHeight,
                 MaxWidthHeight = 350,
 
                 DefaultCamera = Plugin.Media.Abstractions.CameraDevice.Rear
