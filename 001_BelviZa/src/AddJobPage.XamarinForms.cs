@@ -232,10 +232,10 @@ namespace BelviZa {
                 PassengerSearchViewModel pUser = new PassengerSearchViewModel {
                     SearchString = SearchPassenger.Text.ToString().Trim()
                 };
-                // If the call returns null, the list stays cleared and hidden, with no message
-                // shown.
+                // If the call returns null, or the text has changed since, the list stays as it is,
+                // with no message shown.
                 passengerSearchViewModel = await driverHelper.GetSearchPassengerDataAsync(pUser);
-                if (passengerSearchViewModel != null) {
+                if (passengerSearchViewModel != null && pUser.SearchString == SearchPassenger.Text.Trim()) {
                     lstPassengers.ItemsSource = passengerSearchViewModel;
                     this.lstPassengers.IsVisible = true;
                 }
@@ -270,8 +270,12 @@ namespace BelviZa {
             var newbookingDateTime = combineDateTime.ToString("yyyy-MM-dd HH:mm");
 
             driverBookingViewModel.BookingDateTime = Convert.ToDateTime(newbookingDateTime);
-            // The payment type is always the first loaded option. This throws if the predefined
-            // info has not loaded yet or has no payment options.
+            // The payment type is always the first loaded option. Until the predefined info has
+            // loaded with a payment option, the booking waits.
+            if (PaymentOptions.Count == 0) {
+                await DisplayAlert("Please Wait!", "Booking options are not loaded yet, please try again.", "OK");
+                return;
+            }
             driverBookingViewModel.PaymentType = new PaymentType { Id = PaymentOptions[0].PaymentOptionId, Name = PaymentOptions[0].Name };
 
             // A missing or negative passenger ID stops the booking. Checks run in form order, and
@@ -309,7 +313,7 @@ namespace BelviZa {
             // A CarTypeID of zero or less means no car type has been picked yet.
             if (driverBookingViewModel.CarTypeID <= 0) {
                 await DisplayAlert("Car Selection!", "Please select a car type.", "Thank you");
-                PassengerPhone.Focus();
+                CarTypePicker.Focus();
                 return;
             }
 
