@@ -43,7 +43,12 @@ namespace BelviZa
                 SearchData.StartNumber = 1; //page no
                 SearchData.OffSetNumber = 10; //recordperpage
 
-                suggestion = await driverHelper.GetSearchDriverDataAsync(SearchData);
+                var searched = SearchData.SearchString;
+                var found = await driverHelper.GetSearchDriverDataAsync(SearchData);
+                // An answer for text that has changed since is dropped, so the list and the ticks
+                // that Save counts stay those of the current text.
+                if (searched != SearchFriend.Text?.Trim()) return;
+                suggestion = found;
                 
                 lstFriends.ItemsSource = suggestion;
                 lstFriends.IsVisible = true;

@@ -89,6 +89,8 @@ namespace BelviZa
                 // throws into the catch, which shows the location alert.
                 var curentPlace = (await Geocoding.GetPlacemarksAsync(currentLocation)).FirstOrDefault();
                 var allPlaces = await googleApiService.GetPlaces(inputText, curentPlace.CountryCode.ToLower());
+                // An answer for text that has changed since is dropped; the newer search fills the list.
+                if (inputText != FromEntry.Text?.Trim()) return;
                 var places = allPlaces.AutoCompletePlaces;
                 if (places != null && places.Any())
                 {

@@ -93,6 +93,8 @@ namespace BelviZa
                 // Suggestions are limited to the country of the first placemark for the device's
                 // position; a null location or no placemark throws and lands in the catch below.
                 var places = await googleApiService.GetPlaces(inputText, placemark.CountryCode.ToLower());
+                // An answer for text that has changed since is dropped; the newer search fills the list.
+                if (inputText != ToEntry.Text?.Trim()) return;
                 // Only a non-empty List counts as a hit; any other shape or an empty list clears
                 // the current suggestions instead.
                 if (places.AutoCompletePlaces is List<GooglePlaceAutoCompletePrediction> data && data.Any())

@@ -156,6 +156,8 @@ namespace BelviZa.ViewModels.Maps
                 var placeMark = (await Geocoding.GetPlacemarksAsync(currentLocation)).FirstOrDefault();
 
                 var places = await googleApiService.GetPlaces(inputText, placeMark.CountryCode.ToLower());
+                // An answer for text that has changed since is dropped; the newer search fills Results.
+                if (inputText != InputText) return;
 
                 var predictions = places.AutoCompletePlaces;
                 // With matches the collection is replaced, which raises a Results change. With
