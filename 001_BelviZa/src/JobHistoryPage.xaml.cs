@@ -20,12 +20,10 @@ namespace BelviZa
             driverHelper = new DriverHelper();
             GetAllJobsDataAsync();
 
+            // GetAllJobsDataAsync clears the spinner once the reload has come back.
             ListJobHistory.RefreshCommand = new Command(() =>
             {
                 GetAllJobsDataAsync();
-                // GetAllJobsDataAsync is not awaited, so the spinner clears at once, before the
-                // new list arrives.
-                ListJobHistory.IsRefreshing = false;
             });
 
             // Runs without being awaited; until it completes, bookingPreDefinedInfo stays null and
@@ -42,6 +40,7 @@ namespace BelviZa
         private async void GetAllJobsDataAsync()
         {
             var content = await driverHelper.GetDriverAllJobs();
+            ListJobHistory.IsRefreshing = false;
 
             // A null result leaves the current list shown unchanged.
             if (content != null)

@@ -24,12 +24,10 @@ namespace BelviZa
             // label and list fill in whenever each call finishes.
             GetLatestBalance();
             GetWalletTrxRecordsDataAsync();
+            // GetWalletTrxRecordsDataAsync stops the spinner once the fetch has come back.
             ListMyWallet.RefreshCommand = new Command(() =>
             {
                 GetWalletTrxRecordsDataAsync();
-                // Runs right after starting the fetch, not after it completes, so the spinner
-                // stops before new rows arrive.
-                ListMyWallet.IsRefreshing = false;
             });
         }
         private async void GetLatestBalance()
@@ -49,6 +47,7 @@ namespace BelviZa
         private async void GetWalletTrxRecordsDataAsync()
         {
             GetMyWalletData = await driverHelper.GetTrxRecordsAsync();
+            ListMyWallet.IsRefreshing = false;
             if (GetMyWalletData != null)
             {
                 // Nulling first forces the ListView to rebind even if the helper returns the same
