@@ -19,8 +19,10 @@ namespace Server
         {
             var store = app.Services.GetService(typeof(Store)) as Store;
 
-            app.MapGet("/maps/api/place/autocomplete/json", (string input, string components, string key) =>
+            app.MapGet("/maps/api/place/autocomplete/json", async (string input, string components, string key) =>
             {
+                if (input != null && store.SlowSearches.TryGetValue(input, out var slow))
+                    await slow;
                 if (string.IsNullOrEmpty(key))
                     return Denied(new { predictions = new object[0] });
                 if (string.IsNullOrWhiteSpace(input))

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -255,6 +256,8 @@ namespace Server
 
         /// <summary>Every /api, /fcm and hub call runs alone under this gate.</summary>
         public SemaphoreSlim Gate { get; } = new SemaphoreSlim(1, 1);
+        /// <summary>Place autocomplete inputs answered only once their task completes, as a slow reply is.</summary>
+        public Dictionary<string, Task> SlowSearches { get; } = new Dictionary<string, Task>();
         public Random Random { get; } = new Random();
 
         public static Store Load()

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Server;
 using Xunit;
 
@@ -123,6 +124,35 @@ namespace BelviZa.Tests
                 Go(s, steps.Split('|', StringSplitOptions.RemoveEmptyEntries));
                 Assert.Contains(alert, Go(s, $"tap Confirm => {alert}"));
                 Assert.Equal(2, s.Store.Bookings.Count);
+            }
+        }
+
+        [Fact]
+        public void AddJobConfirmedBeforeItsOptionsLoadAsksToWait()
+        {
+            using (var s = new AppSession())
+            {
+                Home(s);
+                s.Store.Gate.Wait();
+                try
+                {
+                    Assert.Contains("alert: Please Wait!", Go(s, "tap \\ue9d1 => pushed modal: AddJobPage", "tap Confirm => alert: Please Wait!"));
+                }
+                finally { s.Store.Gate.Release(); }
+            }
+        }
+
+        [Fact]
+        public void APlaceSearchAnsweredLateLeavesTheListOfTheLatestText()
+        {
+            using (var s = new AppSession())
+            {
+                var late = new TaskCompletionSource();
+                s.Store.SlowSearches["Bandar"] = late.Task;
+                Home(s);
+                Go(s, "gps 3.1390 101.6869", "tap \\ue9d1 => Standard MPV", "tap toLabel => ToEntry", "type ToEntry Bandar", "type ToEntry Bandar Utama => 1 Utama Shopping Centre");
+                late.SetResult();
+                Assert.Contains("list LstDestination: 1 rows", Go(s, "wait 500", "show"));
             }
         }
 
