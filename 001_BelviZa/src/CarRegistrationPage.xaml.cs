@@ -194,7 +194,7 @@ namespace BelviZa
         /// </summary>
         private async Task<string> ImgToBase64Convert(MediaFile file)
         {
-            Stream strPhoto = file.GetStream();
+            using Stream strPhoto = file.GetStream();
             byte[] bytePhoto = new byte[strPhoto.Length];
             await strPhoto.ReadAsync(bytePhoto, 0, (int)strPhoto.Length);
             return Convert.ToBase64String(bytePhoto);

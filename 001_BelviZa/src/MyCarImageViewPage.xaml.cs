@@ -50,7 +50,7 @@ namespace BelviZa {
         }
         private byte[] ConvertMediaFileToByteArray(MediaFile file) {
             using (var ms = new System.IO.MemoryStream()) {
-                file.GetStream().CopyTo(ms);
+                using (var stream = file.GetStream()) stream.CopyTo(ms);
                 return ms.ToArray();
             }
         }
