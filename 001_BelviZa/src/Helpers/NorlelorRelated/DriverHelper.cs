@@ -41,8 +41,8 @@ namespace BelviZa.Helpers.NorlelorRelated
         /// <summary>
         /// Registers a driver with four document images and the profile fields in one multipart
         /// POST. On success it stores the returned subscription id and subscribes to its push
-        /// topic. It returns false when offline (after the user dismisses the alert) or when the
-        /// server answers with a non-success status.
+        /// topic. It returns false when offline (after the user dismisses the alert), when
+        /// isNewItem is false, or when the server answers with a non-success status.
         /// </summary>
         public async Task<bool> SaveDriverRegItemAsync(DriverRegistrationViewModel item, bool isNewItem = false)
         {
@@ -69,10 +69,15 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             HttpResponseMessage response = null;
 
-            // The POST is only made when isNewItem is true; the parameter defaults to false.
+            // The POST is only made when isNewItem is true; the parameter defaults to false, and
+            // then nothing is sent and false is returned.
             if (isNewItem)
             {
                 response = await _client.PostAsync(uri, contentMultiPartData);
+            }
+            else
+            {
+                return false;
             }
 
             DriverRegistrationViewModel returnedModel = new DriverRegistrationViewModel();
@@ -1165,7 +1170,7 @@ namespace BelviZa.Helpers.NorlelorRelated
         /// <summary>
         /// Registers a car with five document images and its details. It sends the bearer token, so
         /// the driver must be logged in first. Like SaveDriverRegItemAsync, it only posts when
-        /// isNewItem is true.
+        /// isNewItem is true, and otherwise returns false.
         /// </summary>
         public async Task<bool> SaveCarRegItemAsync(CarRegistrationViewModel carRegistrationViewModel, bool isNewItem = false)
         {
@@ -1191,6 +1196,10 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (isNewItem)
             {
                 response = await _client.PostAsync(uri, contentMultiPartData);
+            }
+            else
+            {
+                return false;
             }
 
             if (response.IsSuccessStatusCode)
