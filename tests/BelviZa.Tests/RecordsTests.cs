@@ -56,6 +56,18 @@ namespace BelviZa.Tests
         }
 
         [Fact]
+        public void AProfilePhotoUploadThatCannotReachTheServerIsReportedAsFailed()
+        {
+            using (var s = new AppSession())
+            {
+                var output = Open(s, "Driver Profile") + Do(s, "show => label: faizal@norlelor.test");
+                s.Server.StopAsync().GetAwaiter().GetResult();
+                output = Do(s, "photo " + Photo("profile"), "tap MyProfileImage", "pick MyPhoto \"Browse File\" => alert: ERROR!");
+                Assert.Contains("alert: ERROR! | Profile Picture Uploading Failed! Please Contact Admin!", output);
+            }
+        }
+
+        [Fact]
         public void ARegisteredCarShowsInTheListWithItsPhotoAndAFourthIsRefused()
         {
             using (var s = new AppSession())

@@ -226,7 +226,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             }
             catch (Exception ex)
             {
-
+                return false;
             }
 
             DriverRegistrationViewModel returnedModel = new DriverRegistrationViewModel();
