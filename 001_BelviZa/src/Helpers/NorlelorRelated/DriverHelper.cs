@@ -1672,11 +1672,11 @@ namespace BelviZa.Helpers.NorlelorRelated
             }
             else
             {
-                // This deserializes the error body. A body of "null" yields a null model, and the
-                // null check on HttpStatus below then throws NullReferenceException.
+                // This deserializes the error body. An empty body or "null" yields a null model,
+                // and then null is returned.
                 returnedModel = JsonConvert.DeserializeObject<BookingActionExecutionViewModel>(await response.Content.ReadAsStringAsync());
 
-                if (returnedModel.HttpStatus != null && returnedModel.HttpStatus.Equals("Failed"))
+                if (returnedModel?.HttpStatus != null && returnedModel.HttpStatus.Equals("Failed"))
                 {
                     return returnedModel;
                 }
