@@ -112,7 +112,7 @@ namespace Server
                         DriverFullName = d.Name, CustomerFullName = store.Passenger(b?.PassengerId)?.Name, JobReference = b?.ReferenceNo, Colour = w.Amount < 0 ? "#F44336" : "#4CAF50", w.Source,
                         DriverWalletTransactionId = w.Id, BookingId = w.BookingId ?? 0, BookingDateTime = b?.BookingDateTime ?? w.Date, BookingReferenceNo = b?.ReferenceNo,
                         ActualDriverId = b?.ActualDriverId ?? 0, IntroducerDriverId = b?.DefaultDriverId, w.TripFare,
-                        IntroducerCommissionDebit = w.DriverType == "ActualDriver" ? w.IntroducerCommission ?? 0 : (decimal?)null,
+                        IntroducerCommissionDebit = w.DriverType == "ActualDriver" ? w.IntroducerCommission : null,
                         DobgrossIncomeFromActualDriverDebit = w.PlatformFee,
                         IntroducerNetIncomeCredit = w.DriverType == "DefaultDriver" ? w.IntroducerCommission : null,
                         ReferrerDriverId = (int?)null, ReferrerRewardCredit = (decimal?)null,

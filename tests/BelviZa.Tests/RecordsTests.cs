@@ -205,6 +205,17 @@ namespace BelviZa.Tests
         }
 
         [Fact]
+        public void ATripWithoutIntroducerShowsThePlatformFeeDebit()
+        {
+            using (var s = new AppSession())
+            {
+                s.Store.Post(s.Store.Driver(1), -2.5m, "Trip", "Platform fee", "ActualDriver", s.Store.Booking(2), null, 2.5m);
+                var output = Open(s, "My Wallet") + Do(s, "show => list ListMyWallet: 2 rows");
+                Assert.Contains("label: - 2.5", output);
+            }
+        }
+
+        [Fact]
         public void ShareAppSharesThePassengerLinkAndAnswersForTheDriverLink()
         {
             using (var s = new AppSession())

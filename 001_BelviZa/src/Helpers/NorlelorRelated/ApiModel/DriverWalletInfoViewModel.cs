@@ -30,7 +30,7 @@ namespace BelviZa.Helpers.NorlelorRelated.ApiModel
        public string CurrentDriverType { get; set; }
        /// <summary>
        /// Signed amount text for the list. Comparisons on nullable decimals are false when the
-       /// value is null, so a null debit or credit takes the else branch.
+       /// value is null, so a null debit takes the else branch; a null credit shows nothing.
        /// </summary>
        public string DriverDebitCreditCustomized
         {
@@ -60,13 +60,14 @@ namespace BelviZa.Helpers.NorlelorRelated.ApiModel
                     else
                     {
                         // Both debits are summed, e.g. commission 2 and gross income 5 give "- 7".
-                        // If either is null, the sum is null and only "- " is shown.
-                        forDriverDebitCreditCusomised = "- " + (IntroducerCommissionDebit + DobgrossIncomeFromActualDriverDebit);
+                        // A null commission (no introducer) counts as zero; a null gross income
+                        // makes the sum null, and only "- " is shown.
+                        forDriverDebitCreditCusomised = "- " + ((IntroducerCommissionDebit ?? 0) + DobgrossIncomeFromActualDriverDebit);
                     }
                 }
                 else if (CurrentDriverType.Equals("DefaultDriver", StringComparison.OrdinalIgnoreCase))
                 {
-                    if (IntroducerNetIncomeCredit <= 0)
+                    if ((IntroducerNetIncomeCredit ?? 0) <= 0)
                     {
                         forDriverDebitCreditCusomised = IntroducerNetIncomeCredit.ToString();
                     }
