@@ -38,8 +38,7 @@ namespace BelviZa.Helpers.NorlelorRelated.ApiModel
         public string Passengerstatuscolor { get; set; }
         public string Driverstatuscolor { get; set; }
         /// <summary>
-        /// A code with no match returns the label from the last matching read, or null if none
-        /// matched, because BtnText is never reset. SB08 has no confirm text, so it gives null.
+        /// A code with no match gives null. SB08 has no confirm text, so it gives null too.
         /// </summary>
         public string ConfirmBtnText
         {
@@ -80,6 +79,10 @@ namespace BelviZa.Helpers.NorlelorRelated.ApiModel
                 else if (Constant.BookingStatus.SB20.StatusCode.Equals(BookingStatusCode))
                 {
                     BtnText = Constant.BookingStatus.SB20.ConfirmButtonText;
+                }
+                else
+                {
+                    BtnText = null;
                 }
                 return BtnText;
             }
