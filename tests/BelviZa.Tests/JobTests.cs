@@ -358,5 +358,38 @@ namespace BelviZa.Tests
                 Assert.Contains("pin \"First\" 3.1343,101.6865;", moved);
             }
         }
+
+        [Fact]
+        public async Task AFinishedTripStopsFollowingTheCar()
+        {
+            using (var s = new AppSession())
+            {
+                Job(s, "SB07", 2, 3);
+                OpenJob(s, "Assigned");
+                s.Do("tap Track Trip");
+
+                // The passenger is on board at the drop-off, so the trip ends there and the page leaves the hub.
+                var friend = new RealtimeTrackingService();
+                friend.Init(null, true);
+                await friend.ConnectAsync();
+                var ended = "";
+                for (var i = 0; i < 20 && !ended.Contains("On board"); i++)
+                {
+                    await friend.SendLocationUpdateAsync("BK0002", 3.1185, 101.6775, true);
+                    ended = s.Do("wait 250", "show");
+                }
+                // Later positions, past the longest wait before a reconnect, draw no route.
+                var later = "";
+                for (var i = 0; i < 30 && !later.Contains("polyline"); i++)
+                {
+                    await friend.SendLocationUpdateAsync("BK0002", 3.1343, 101.6865, true);
+                    later = s.Do("wait 250", "show");
+                }
+                await friend.DisconnectAsync();
+
+                Assert.Contains("On board", ended);
+                Assert.DoesNotContain("polyline", later);
+            }
+        }
     }
 }

@@ -28,6 +28,10 @@ namespace BelviZa.Services
             {
                 // Handlers receive null event args and must not read them.
                 OnConnectionClosed?.Invoke(this, null);
+                // DisconnectAsync clears the flag before stopping, so a deliberate stop is not
+                // reconnected; only a dropped connection is.
+                if (!IsConnected)
+                    return;
                 // Cleared before reconnecting, otherwise ConnectAsync would return early without
                 // starting the hub.
                 IsConnected = false;
@@ -83,8 +87,8 @@ namespace BelviZa.Services
             if (!IsConnected)
                 return;
 
-            await hubConnection.StopAsync();
             IsConnected = false;
+            await hubConnection.StopAsync();
         }
 
         public async Task SendLocationUpdateAsync(string bookingId, double latitude, double longitude, bool onBoard)
