@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -192,10 +193,10 @@ namespace BelviZa {
 
                     // onBoard is never set in this class, so it stays false and navigation targets
                     // the pickup; when true, the destination is used instead. Coordinates arrive
-                    // as strings and are parsed with the device culture.
+                    // as strings and are parsed with the invariant culture, as they are sent.
                     var location = onBoard ? 
-                    new Location(double.Parse(bookingInfo.DestinationLocation.Latitude), double.Parse(bookingInfo.DestinationLocation.Longitude)) :
-                    new Location(double.Parse(bookingInfo.PickupLocation.Latitude), double.Parse(bookingInfo.PickupLocation.Longitude));
+                    new Location(double.Parse(bookingInfo.DestinationLocation.Latitude, CultureInfo.InvariantCulture), double.Parse(bookingInfo.DestinationLocation.Longitude, CultureInfo.InvariantCulture)) :
+                    new Location(double.Parse(bookingInfo.PickupLocation.Latitude, CultureInfo.InvariantCulture), double.Parse(bookingInfo.PickupLocation.Longitude, CultureInfo.InvariantCulture));
 
                     var options = new MapLaunchOptions { NavigationMode = NavigationMode.Driving };
                     await Map.OpenAsync(location, options);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using BelviZa.Helpers.NorlelorRelated;
@@ -204,8 +205,8 @@ namespace BelviZa
             return new Place
             {
                 Name = location.LocationName,
-                Latitude = double.Parse(location.Latitude),
-                Longitude = double.Parse(location.Longitude)
+                Latitude = double.Parse(location.Latitude, CultureInfo.InvariantCulture),
+                Longitude = double.Parse(location.Longitude, CultureInfo.InvariantCulture)
             };
         }
 

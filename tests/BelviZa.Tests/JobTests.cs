@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using BelviZa.Services;
@@ -50,6 +52,28 @@ namespace BelviZa.Tests
             for (var i = 0; i < 20 && !output.Contains(reference); i++)
                 output = s.Do("wait 250", $"tap {tab}", "wait 250", "show");
             return Until(s, "JobDetailPage \"Job Details\"", $"select {list} {reference}", "wait 250", "show");
+        }
+
+        /// <summary>
+        /// Puts the test, the phone's UI thread and the pool in the named culture until disposed ("" keeps the
+        /// machine's).
+        /// </summary>
+        sealed class Culture : IDisposable
+        {
+            readonly CultureInfo current = CultureInfo.CurrentCulture, currentUi = CultureInfo.CurrentUICulture,
+                threads = CultureInfo.DefaultThreadCurrentCulture, threadsUi = CultureInfo.DefaultThreadCurrentUICulture;
+
+            public Culture(string name)
+            {
+                if (name != "")
+                    CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(name);
+            }
+
+            public void Dispose()
+            {
+                (CultureInfo.CurrentCulture, CultureInfo.CurrentUICulture) = (current, currentUi);
+                (CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture) = (threads, threadsUi);
+            }
         }
 
         [Fact]
@@ -122,9 +146,12 @@ namespace BelviZa.Tests
             }
         }
 
-        [Fact]
-        public void OnTheWaySendsTheCarTheLocationAndOpensTheMapsApp()
+        [Theory]
+        [InlineData("")]
+        [InlineData("de-DE")]
+        public void OnTheWaySendsTheCarTheLocationAndOpensTheMapsApp(string culture)
         {
+            using (new Culture(culture))
             using (var s = new AppSession())
             {
                 var b = Job(s, "SB04");
@@ -329,9 +356,12 @@ namespace BelviZa.Tests
             }
         }
 
-        [Fact]
-        public async Task TrackingDrawsTheRouteAndMovesTheCar()
+        [Theory]
+        [InlineData("")]
+        [InlineData("de-DE")]
+        public async Task TrackingDrawsTheRouteAndMovesTheCar(string culture)
         {
+            using (new Culture(culture))
             using (var s = new AppSession())
             {
                 Job(s, "SB05", 2, 3);

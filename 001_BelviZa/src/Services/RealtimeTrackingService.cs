@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using BelviZa.Helpers.NorlelorRelated;
 using Microsoft.AspNetCore.SignalR.Client;
@@ -60,11 +61,11 @@ namespace BelviZa.Services
                         // Expected format is "tag;bookingId;latitude;longitude;onBoard", which is
                         // five fields; messages with any other count are dropped.
                         if (parts.Length == 5)
-                            OnDestinationUpdated?.Invoke(this, new LocationUpdatedEventArgs(parts[1], double.Parse(parts[2]), double.Parse(parts[3]), bool.Parse(parts[4])));
+                            OnDestinationUpdated?.Invoke(this, new LocationUpdatedEventArgs(parts[1], double.Parse(parts[2], CultureInfo.InvariantCulture), double.Parse(parts[3], CultureInfo.InvariantCulture), bool.Parse(parts[4])));
                         break;
                     case "location_update":
                         if (parts.Length == 5)
-                            OnLocationUpdated?.Invoke(this, new LocationUpdatedEventArgs(parts[1], double.Parse(parts[2]), double.Parse(parts[3]), bool.Parse(parts[4])));
+                            OnLocationUpdated?.Invoke(this, new LocationUpdatedEventArgs(parts[1], double.Parse(parts[2], CultureInfo.InvariantCulture), double.Parse(parts[3], CultureInfo.InvariantCulture), bool.Parse(parts[4])));
                         break;
                 }
 
@@ -102,7 +103,7 @@ namespace BelviZa.Services
             {
                 // The payload must keep the five-field order that the ReceiveMessage handler
                 // splits on.
-                await hubConnection.InvokeAsync("SendMessage", "driver", $"location_update;{bookingId};{latitude};{longitude};{onBoard}");
+                await hubConnection.InvokeAsync("SendMessage", "driver", FormattableString.Invariant($"location_update;{bookingId};{latitude};{longitude};{onBoard}"));
             }
             catch (Exception)
             {
@@ -116,7 +117,7 @@ namespace BelviZa.Services
 
             try
             {
-                await hubConnection.InvokeAsync("SendMessage", "passenger", $"destination_update;{bookingId};{latitude};{longitude};{onBoard}");
+                await hubConnection.InvokeAsync("SendMessage", "passenger", FormattableString.Invariant($"destination_update;{bookingId};{latitude};{longitude};{onBoard}"));
             }
             catch (Exception)
             {

@@ -7,6 +7,7 @@ using Plugin.FirebasePushNotification.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -190,7 +191,7 @@ namespace BelviZa.ViewModels.Maps
             if (e.Data.ContainsKey("action")
                 && e.Data["action"].Equals("location_update"))
             {
-                var nearestPosition = GetNearestPositions(double.Parse($"{e.Data["latitude"]}"), double.Parse($"{e.Data["longitude"]}"), Positions).FirstOrDefault();
+                var nearestPosition = GetNearestPositions(double.Parse($"{e.Data["latitude"]}", CultureInfo.InvariantCulture), double.Parse($"{e.Data["longitude"]}", CultureInfo.InvariantCulture), Positions).FirstOrDefault();
                 if (nearestPosition != null && nearestPosition.Distance > ReferenceKM)
                 {
                     needToCalculateRoute = true;
@@ -201,11 +202,11 @@ namespace BelviZa.ViewModels.Maps
                 {
                     if (!onBoard)
                     {
-                        LoadRoute(double.Parse($"{e.Data["latitude"]}"), double.Parse($"{e.Data["longitude"]}"), _originPlace.Latitude, _originPlace.Longitude);
+                        LoadRoute(double.Parse($"{e.Data["latitude"]}", CultureInfo.InvariantCulture), double.Parse($"{e.Data["longitude"]}", CultureInfo.InvariantCulture), _originPlace.Latitude, _originPlace.Longitude);
                     }
                     else
                     {
-                        LoadRoute(double.Parse($"{e.Data["latitude"]}"), double.Parse($"{e.Data["longitude"]}"), _destinationPlace.Latitude, _destinationPlace.Longitude);
+                        LoadRoute(double.Parse($"{e.Data["latitude"]}", CultureInfo.InvariantCulture), double.Parse($"{e.Data["longitude"]}", CultureInfo.InvariantCulture), _destinationPlace.Latitude, _destinationPlace.Longitude);
                     }
                     needToCalculateRoute = false;
                 }
@@ -235,7 +236,7 @@ namespace BelviZa.ViewModels.Maps
 
         public async Task LoadRoute(double originLatitude, double originLongitude, double destinationLatitude, double destinationLongitude)
         {
-            var directions = await googleMapsApi.GetDirections($"{originLatitude}", $"{originLongitude}", $"{destinationLatitude}", $"{destinationLongitude}");
+            var directions = await googleMapsApi.GetDirections(originLatitude.ToString(CultureInfo.InvariantCulture), originLongitude.ToString(CultureInfo.InvariantCulture), destinationLatitude.ToString(CultureInfo.InvariantCulture), destinationLongitude.ToString(CultureInfo.InvariantCulture));
 
 
             // With no route returned, Positions and NotTracking keep their previous values.
