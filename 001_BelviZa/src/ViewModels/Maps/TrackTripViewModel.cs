@@ -179,7 +179,8 @@ namespace BelviZa.ViewModels.Maps
                     LoadRoute(e.Latitude, e.Longitude, _destinationPlace.Latitude, _destinationPlace.Longitude);
                 }
                 // Cleared as soon as the unawaited LoadRoute starts, so updates arriving meanwhile
-                // are measured against the previous Positions.
+                // are measured against the previous Positions; LoadRoute sets it again when no
+                // route comes back.
                 needToCalculateRoute = false;
             }
             else
@@ -236,11 +237,19 @@ namespace BelviZa.ViewModels.Maps
 
         public async Task LoadRoute(double originLatitude, double originLongitude, double destinationLatitude, double destinationLongitude)
         {
-            var directions = await googleMapsApi.GetDirections(originLatitude.ToString(CultureInfo.InvariantCulture), originLongitude.ToString(CultureInfo.InvariantCulture), destinationLatitude.ToString(CultureInfo.InvariantCulture), destinationLongitude.ToString(CultureInfo.InvariantCulture));
+            GoogleDirection directions = null;
+            try
+            {
+                directions = await googleMapsApi.GetDirections(originLatitude.ToString(CultureInfo.InvariantCulture), originLongitude.ToString(CultureInfo.InvariantCulture), destinationLatitude.ToString(CultureInfo.InvariantCulture), destinationLongitude.ToString(CultureInfo.InvariantCulture));
+            }
+            catch (Exception)
+            {
+            }
 
 
-            // With no route returned, Positions and NotTracking keep their previous values.
-            if (directions.Routes != null && directions.Routes.Count > 0)
+            // With no route returned (or a failed request), Positions and NotTracking keep their
+            // previous values and the next update asks for a route again.
+            if (directions?.Routes != null && directions.Routes.Count > 0)
             {
                 var positions = PolylineHelper.Decode(directions.Routes.First().OverviewPolyline.Points).ToList();
                 // Replaced before the count check, so even a one-point route becomes the reference
@@ -256,6 +265,8 @@ namespace BelviZa.ViewModels.Maps
                 else
                     CompleteRouteCommand.Execute(positions);
             }
+            else
+                needToCalculateRoute = true;
         }
 
         protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs)
