@@ -30,6 +30,10 @@ namespace BelviZa {
         RealtimeTrackingService trackingService = new RealtimeTrackingService();
         IFirebaseCloudMessagingApiService fcmApiService;
         bool onBoard;
+        /// <summary>
+        /// The handler of the popup where a car was picked last; shared, so a later popup can remove it.
+        /// </summary>
+        static EventHandler<PositionEventArgs> positionChanged;
 
         public ChooseCar(DriverJobViewModel driverJobViewModel) {
             InitializeComponent();
@@ -100,16 +104,17 @@ namespace BelviZa {
                     await PopupNavigation.Instance.PopAsync(true);
 
                     await trackingService.ConnectAsync();
-                    // Unsubscribing before subscribing keeps exactly one handler attached even if
-                    // a car is picked again on another popup, so each position is sent to the
-                    // booking once rather than once per selection.
-                    CrossGeolocator.Current.PositionChanged -= Current_PositionChanged;
+                    // Unsubscribing the last popup's handler before subscribing keeps exactly one
+                    // handler attached even if a car is picked again on another popup, so each
+                    // position is sent to the booking once rather than once per selection.
+                    CrossGeolocator.Current.PositionChanged -= positionChanged;
+                    positionChanged = Current_PositionChanged;
 
                     // Listening is stopped and restarted so the 3 second interval, zero minimum
                     // distance and background automotive settings below always take effect, even
                     // if a listener was already running.
                     await CrossGeolocator.Current.StopListeningAsync();
-                    CrossGeolocator.Current.PositionChanged += Current_PositionChanged;
+                    CrossGeolocator.Current.PositionChanged += positionChanged;
 
                     await CrossGeolocator.Current.StartListeningAsync(TimeSpan.FromSeconds(3), 0.0, true, new ListenerSettings() {
                         AllowBackgroundUpdates = true,

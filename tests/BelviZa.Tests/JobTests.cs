@@ -168,6 +168,31 @@ namespace BelviZa.Tests
         }
 
         [Fact]
+        public void OnTheWayForASecondJobSendsEachPositionForThatJobOnly()
+        {
+            using (var s = new AppSession())
+            {
+                Job(s, "SB04");
+                var first = s.Store.Booking(1);
+                (first.StatusCode, first.ActualDriverId) = ("SB04", 1);
+                OpenJob(s, "My Job");
+                Until(s, "WXY 1234", "gps 3.15 101.7", "tap On the Way", "show");
+                Until(s, "map:", "select lstcars WXY 1234");
+                Until(s, "BK0001", "back", "tap My Job", "show");
+                Until(s, "JobDetailPage \"Job Details\"", "select ListAllJobs BK0001", "show");
+                Until(s, "VBA 5678", "tap On the Way", "show");
+                Until(s, "map:", "select lstcars VBA 5678");
+                s.Do("gps 3.16 101.71");
+                for (var i = 0; i < 40 && !s.Store.HubMessages.Any(m => m.Message == "location_update;BK0001;3.16;101.71;False"); i++)
+                    s.Do("wait 250");
+                s.Do("wait 500");
+
+                Assert.Contains(s.Store.HubMessages, m => m.Message == "location_update;BK0001;3.16;101.71;False");
+                Assert.DoesNotContain(s.Store.HubMessages, m => m.Message.StartsWith("location_update;BK0002;3.16;"));
+            }
+        }
+
+        [Fact]
         public void CompletedAsksAndOnYesPaysAndCompletesTheTrip()
         {
             using (var s = new AppSession())
