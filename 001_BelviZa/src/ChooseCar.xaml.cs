@@ -95,7 +95,8 @@ namespace BelviZa {
 
                     await driverHelper.GetDriverAllJobs();
                     // Not awaited, so the passenger push runs alongside the popup close and
-                    // tracking setup, and its failure does not stop the driver flow.
+                    // tracking setup, and its failure stays in the returned task and does not stop
+                    // the driver flow.
                     SendPushToPassenger();
 
                     // The popup is closed before tracking starts, but the position handler
@@ -133,7 +134,7 @@ namespace BelviZa {
             }
         }
 
-        private async void SendPushToPassenger() {
+        private async Task SendPushToPassenger() {
             await System.Threading.Tasks.Task.Run(async () => {
                 var passengerName = _driverJobViewModel.PassengerName;
                 var driverName = _driverJobViewModel.ActualDriverName;

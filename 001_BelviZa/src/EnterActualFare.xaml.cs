@@ -89,7 +89,7 @@ namespace BelviZa
 
         #endregion
 
-        private async void SendPushToPassenger()
+        private async Task SendPushToPassenger()
         {
             await Task.Run(async () =>
             {

@@ -168,6 +168,24 @@ namespace BelviZa.Tests
         }
 
         [Fact]
+        public void OnTheWayGoesOnWhenThePushCannotBeSent()
+        {
+            using (var s = new AppSession())
+            {
+                var b = Job(s, "SB04");
+                OpenJob(s, "My Job");
+                // FCM cannot be reached, as when the phone's connection drops during the send.
+                AppSettingsManager.Settings["FcmApiUrl"] = "http://127.0.0.1:1/";
+                Until(s, "WXY 1234", "gps 3.15 101.7", "tap On the Way", "show");
+                var output = Until(s, "map:", "select lstcars WXY 1234", "wait 500");
+
+                Assert.Equal("SB05", b.StatusCode);
+                Assert.Contains("map: 3.1343,101.6865 driving", output);
+                Assert.DoesNotContain("crash:", output);
+            }
+        }
+
+        [Fact]
         public void OnTheWayForASecondJobSendsEachPositionForThatJobOnly()
         {
             using (var s = new AppSession())
