@@ -44,9 +44,8 @@ namespace BelviZa {
 
             trackingService.Init(NorlelorGlobalClass.API_BaseURL, true);
             GetCarDataAsync();
-            // GetCarDataAsync is async void and not awaited, so IsRefreshing turns false before
-            // the car list actually reloads.
-            lstcars.RefreshCommand = new Command(() => { GetCarDataAsync(); lstcars.IsRefreshing = false; });
+            // GetCarDataAsync turns IsRefreshing false once the car list has reloaded.
+            lstcars.RefreshCommand = new Command(GetCarDataAsync);
         }
 
         /// <summary>
@@ -65,6 +64,7 @@ namespace BelviZa {
             if (driverProfileViewModel != null) {
                 lstcars.ItemsSource = driverProfileViewModel.CarsList;
             }
+            lstcars.IsRefreshing = false;
         }
 
         void OnClose(object sender, EventArgs e) {
@@ -214,7 +214,11 @@ namespace BelviZa {
         }
 
         private async void Current_PositionChanged(object sender, PositionEventArgs e) {
-            await trackingService.SendLocationUpdateAsync(_driverJobViewModel.BookingReferenceNo, e.Position.Latitude, e.Position.Longitude, onBoard);
+            // Between a dropped connection and its reconnect the position is not sent.
+            try {
+                await trackingService.SendLocationUpdateAsync(_driverJobViewModel.BookingReferenceNo, e.Position.Latitude, e.Position.Longitude, onBoard);
+            } catch (InvalidOperationException) {
+            }
         }
     }
 }
