@@ -14,9 +14,9 @@ namespace UXDivers.Xaml
 
 		protected abstract TransformationStateImpl CreateState (XamlDocument document, TransformationStateImpl parent);
 
-		protected abstract void BeforeProcesing (XamlDocument document, TransformationStateImpl state);
+		protected abstract void BeforeProcessing (XamlDocument document, TransformationStateImpl state);
 
-		protected abstract void AfterProcesing (XamlDocument document, TransformationStateImpl state);
+		protected abstract void AfterProcessing (XamlDocument document, TransformationStateImpl state);
 
 		/// <summary>
 		/// The plan's stages are copied first, so a plan changed while it runs does not affect
@@ -25,7 +25,7 @@ namespace UXDivers.Xaml
 		protected void ProcessInternal (XamlDocument document, TransformationPlan plan, TransformationState parent)
 		{
 			var state = CreateState (document, parent as TransformationStateImpl);
-			BeforeProcesing (document, state);
+			BeforeProcessing (document, state);
 			foreach (var stage in plan.Clone ()) {
 				Logger.VerboseFormat ("[Transform] Stage '{0}'", stage.Name);
 				foreach (var transformation in stage.Transformations) {
@@ -33,7 +33,7 @@ namespace UXDivers.Xaml
 					transformation.Transform (document, state);
 				}
 			}
-			AfterProcesing (document, state);
+			AfterProcessing (document, state);
 		}
 	}
 }

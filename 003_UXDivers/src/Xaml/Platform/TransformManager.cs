@@ -32,12 +32,12 @@ namespace UXDivers.Xaml.Platform
 			return new TransformationStateImpl (document, parent, XamlManager, Logger);
 		}
 
-		protected override void BeforeProcesing (XamlDocument document, TransformationStateImpl state)
+		protected override void BeforeProcessing (XamlDocument document, TransformationStateImpl state)
 		{
 			
 		}
 
-		protected override void AfterProcesing (XamlDocument document, TransformationStateImpl state)
+		protected override void AfterProcessing (XamlDocument document, TransformationStateImpl state)
 		{
 			
 		}
