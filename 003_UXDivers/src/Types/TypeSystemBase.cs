@@ -42,22 +42,22 @@ namespace UXDivers.Types
 		{
 			Logger.VerboseFormat ("{0} Resolving '{1}.{2}' from '{3}'", LogPrefix, @namespace, name, assemblyName);
 			var assembly = GetAssembly (assemblyName);
-			var name2 = string.IsNullOrEmpty (@namespace) ? name : string.Format ("{0}.{1}", @namespace, name);
+			var fullName = string.IsNullOrEmpty (@namespace) ? name : string.Format ("{0}.{1}", @namespace, name);
 
 			// A missing assembly and a missing type in a found assembly are reported with
 			// different reasons, AssemblyRef and RefInCode.
 			if (assembly != null) {
 				Logger.VerboseFormat ("{0} Assembly '{1}' found", LogPrefix, assemblyName);
-				var type = assembly.GetType (name2);
+				var type = assembly.GetType (fullName);
 				if (type != null) {
-					Logger.VerboseFormat ("{0} Type '{1}' found", LogPrefix, name2);
+					Logger.VerboseFormat ("{0} Type '{1}' found", LogPrefix, fullName);
 					return new TypeInformationImpl (type, this);
 				}
-				Logger.VerboseFormat("{0} Type '{1}' NOT found", LogPrefix, name2);
-				return new TypeInformationImpl (UnavailableReason.RefInCode, assemblyName, name2);
+				Logger.VerboseFormat("{0} Type '{1}' NOT found", LogPrefix, fullName);
+				return new TypeInformationImpl (UnavailableReason.RefInCode, assemblyName, fullName);
 			}
 			Logger.VerboseFormat("{0} Assembly '{1}' NOT found", LogPrefix, assemblyName);
-			return new TypeInformationImpl (UnavailableReason.AssemblyRef, assemblyName, name2);
+			return new TypeInformationImpl (UnavailableReason.AssemblyRef, assemblyName, fullName);
 		}
 	}
 }
