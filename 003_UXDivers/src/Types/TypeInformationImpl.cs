@@ -93,8 +93,8 @@ namespace UXDivers.Types
 		{
 			// Assumes every TypeInformation passed in is this implementation; any other subtype
 			// makes the cast throw.
-			var o = (TypeInformationImpl)other;
-			return _type != null && o._type != null && (_type == o._type || _type.IsSubclassOf (o._type));
+			var otherImpl = (TypeInformationImpl)other;
+			return _type != null && otherImpl._type != null && (_type == otherImpl._type || _type.IsSubclassOf (otherImpl._type));
 		}
 
 	}

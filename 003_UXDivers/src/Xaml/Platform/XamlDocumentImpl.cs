@@ -119,14 +119,14 @@ namespace UXDivers.Xaml.Platform
 		public override bool AddNamespace (XmlNamespace newNs)
 		{
 			InitializeNamespaces ();
-			var obj = RootObject;
+			var root = RootObject;
 			var existsPrefix = XamlHelpers.HasNamespaceWithPrefix (this, newNs.LocalAlias);
-			if (existsPrefix || obj == null) {
+			if (existsPrefix || root == null) {
 				return false;
 			}
 			// Attribute name is "xmlns:" plus alias, e.g. alias "local" gives "xmlns:local".
 			var name = string.Format ("xmlns:{0}", newNs.LocalAlias);
-			var property = (XamlPropertyImpl) obj.CreateProperty (name, newNs.Uri);
+			var property = (XamlPropertyImpl) root.CreateProperty (name, newNs.Uri);
 			var ns = new XmlNamespaceImpl (newNs.LocalAlias, newNs.Uri, property);
 			
 			// Keyed by the full attribute name here, unlike the prefix-only keys used when
