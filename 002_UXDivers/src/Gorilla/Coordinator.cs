@@ -408,7 +408,7 @@ namespace UXDivers.Gorilla
 
         private bool IsImagePropertyAnalyzerWithForms(PropertyInfo info)
         {
-            if (FormsFacts.IsFromsImagePropertyHeuristic(info))
+            if (FormsFacts.IsFormsImagePropertyHeuristic(info))
                 return true;
 
             return IsImagePropertyAnalyzer(info);
@@ -594,7 +594,7 @@ namespace UXDivers.Gorilla
             BeforeShowConnectionPage?.Invoke(this, null);
 
             // This waits for the connection page to appear before the after event is raised.
-            DeviceExtensions.InvokeOnMainThreadWaitting(_app.PresentConnectionPage);
+            DeviceExtensions.InvokeOnMainThreadWaiting(_app.PresentConnectionPage);
 
             AfterShowConnectionPage?.Invoke(this, null);
 
@@ -909,7 +909,7 @@ namespace UXDivers.Gorilla
                 return;
             }
 
-            var issuesPayload = message.Payload as ReportIssesPayload;
+            var issuesPayload = message.Payload as ReportIssuesPayload;
 
             if (issuesPayload != null)
             {
@@ -979,7 +979,7 @@ namespace UXDivers.Gorilla
             {
                 try
                 {
-                    var payload = JsonConvert.DeserializeObject<ReportIssesPayload>(payloadValue);
+                    var payload = JsonConvert.DeserializeObject<ReportIssuesPayload>(payloadValue);
 
                     if (payload != null)
                     {

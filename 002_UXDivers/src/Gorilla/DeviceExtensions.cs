@@ -21,7 +21,7 @@ namespace UXDivers.Gorilla
 		/// Runs the action on the UI thread and waits until it has run; its exception is
 		/// rethrown to the caller.
 		/// </summary>
-		public static void InvokeOnMainThreadWaitting(Action action)
+		public static void InvokeOnMainThreadWaiting(Action action)
 		{
 			if (!Device.IsInvokeRequired)
 			{

@@ -101,7 +101,7 @@ namespace UXDivers.Gorilla
 		{
 			base.OnDetachingFrom(bindable);
 			bindable.PropertyChanged -= ImageHolder_PropertyChanged;
-			CheckAndDettachMonitor(bindable);
+			CheckAndDetachMonitor(bindable);
 		}
 
 		/// <summary>
@@ -375,12 +375,12 @@ namespace UXDivers.Gorilla
 			}
 		}
 
-		private static void CheckAndDettachMonitor(VisualElement element)
+		private static void CheckAndDetachMonitor(VisualElement element)
 		{
 			var monitor = ImageProperties.GetPageMonitor(element);
 			if (monitor != null)
 			{
-				monitor.Dettach();
+				monitor.Detach();
 				ImageProperties.SetPageMonitor(element, null);
 			}
 		}

@@ -18,7 +18,7 @@ namespace UXDivers.Gorilla
 			Hook();
 		}
 
-		public void Dettach()
+		public void Detach()
 		{
 			_element.PropertyChanged -= ElementPropertyChanged;
 			Unhook();

@@ -25,7 +25,7 @@ namespace UXDivers.Gorilla
 		/// Properties typed ImageSource (or a subclass), and string properties that Forms uses
 		/// for image file names (Icon, IconImageSource, Image, Source, BackgroundImage).
 		/// </summary>
-		public static bool IsFromsImagePropertyHeuristic(PropertyInfo info)
+		public static bool IsFormsImagePropertyHeuristic(PropertyInfo info)
 		{
 			if (typeof(ImageSource).GetTypeInfo().IsAssignableFrom(info.PropertyType.GetTypeInfo()))
 				return true;

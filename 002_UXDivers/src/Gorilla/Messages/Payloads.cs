@@ -62,7 +62,7 @@ namespace UXDivers.Gorilla
 	/// <summary>
 	/// issuesOccurred: issues found outside a target update.
 	/// </summary>
-	internal class ReportIssesPayload : PayloadBase
+	internal class ReportIssuesPayload : PayloadBase
 	{
 	}
 
