@@ -36,7 +36,7 @@ namespace UXDivers.Gorilla
 	/// </summary>
 	public class Config
 	{
-		private const string LastConnectedServerAddressKey = "GP_LastConnectedServerAddress";
+		internal const string LastConnectedServerAddressKey = "GP_LastConnectedServerAddress";
 
 		public bool AutoConnect { get; set; } = true;
 

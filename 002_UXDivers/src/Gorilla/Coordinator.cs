@@ -282,7 +282,7 @@ namespace UXDivers.Gorilla
             {
                 try
                 {
-                    Preferences.SetValue("GP_LastConnectedServerAddress", serverAddress.AbsoluteUri);
+                    Preferences.SetValue(Config.LastConnectedServerAddressKey, serverAddress.AbsoluteUri);
                 }
                 catch (Exception ex)
                 {
@@ -356,9 +356,9 @@ namespace UXDivers.Gorilla
                 // configured assemblies with 1 duplicate fill 4 of 5 slots.
                 if (pos != processArray.Length)
                 {
-                    var trunkArray = new Assembly[pos];
-                    Array.Copy(processArray, trunkArray, pos);
-                    processArray = trunkArray;
+                    var trimmedArray = new Assembly[pos];
+                    Array.Copy(processArray, trimmedArray, pos);
+                    processArray = trimmedArray;
                 }
 
                 _knownAssemblies = processArray;
@@ -381,12 +381,12 @@ namespace UXDivers.Gorilla
                 var serverKnownAssemblies = e.Assemblies;
 
                 var processArray = GetKnownAssemblies();
-                for (int structIdx = 0; structIdx < processArray.Length; structIdx++)
+                for (int assemblyIdx = 0; assemblyIdx < processArray.Length; assemblyIdx++)
                 {
-                    var assembly = processArray[structIdx];
+                    var assembly = processArray[assemblyIdx];
                     // Only the first entry is inspected with the Forms-specific heuristics and
                     // restriction analysis.
-                    ProcessKnownAssembly(assembly, structIdx == 0, serverKnownAssemblies, ref newLocalAssemblies, ref newLocalAssembliesTypes);
+                    ProcessKnownAssembly(assembly, assemblyIdx == 0, serverKnownAssemblies, ref newLocalAssemblies, ref newLocalAssembliesTypes);
                 }
 
                 Logger.LogVerbose("[Comm] Ended known assemblies analysis.");
@@ -429,7 +429,7 @@ namespace UXDivers.Gorilla
             // this version.
             bool hasTypes = HasTypesForAssembly(assemblyName, version, serverKnownAssemblies);
 
-            string current = null;
+            string types = null;
             if (!hasTypes)
             {
                 Logger.LogVerbose("[Comm] Types not known for assembly {0}.", assemblyName);
@@ -441,7 +441,7 @@ namespace UXDivers.Gorilla
 
                 Logger.LogVerbose("[Comm] Before extracting types for assembly {0}.", assemblyName);
 
-                current = AssemblyInspector.ExtractAssembly(assembly, inspectorState, true);
+                types = AssemblyInspector.ExtractAssembly(assembly, inspectorState, true);
 
                 if (isForms)
                 {
@@ -458,7 +458,7 @@ namespace UXDivers.Gorilla
                     // If the server knows the refined Forms version, the extracted types are not
                     // sent after all.
                     if (HasTypesForAssembly(assemblyName, version, serverKnownAssemblies))
-                        current = null;
+                        types = null;
                 }
 
                 Logger.LogVerbose("[Comm] After extracting types for assembly {0}.", assemblyName);
@@ -487,7 +487,7 @@ namespace UXDivers.Gorilla
             }
 
             newLocalAssemblies[newLocalAssemblies.Length - 1] = new GAssembly(assemblyName.Name, version, assemblyName.FullName);
-            newLocalAssembliesTypes[newLocalAssembliesTypes.Length - 1] = current;
+            newLocalAssembliesTypes[newLocalAssembliesTypes.Length - 1] = types;
         }
 
         private static bool HasTypesForAssembly(AssemblyName assemblyName, GVersion assemblyVersion, GAssemblySupport[] serverKnownAssemblies)
@@ -732,14 +732,14 @@ namespace UXDivers.Gorilla
 
             currentPage.BindingContext = resolvedData;
 
-            var t = typeof(NavigationPage);
+            var navigationPageType = typeof(NavigationPage);
             // NavigationPage.GetTitleView is looked up through reflection, so Forms versions
             // without it still work. A title view with no binding context of its own takes the
             // page's context.
-            var getTitleView = t.GetRuntimeMethod("GetTitleView", new[] { typeof(BindableObject) });
+            var getTitleView = navigationPageType.GetRuntimeMethod("GetTitleView", new[] { typeof(BindableObject) });
             if (getTitleView != null)
             {
-                var title = (View)getTitleView.Invoke(t, new[] { currentPage });
+                var title = (View)getTitleView.Invoke(navigationPageType, new[] { currentPage });
                 if (title != null && title.BindingContext == null)
                     title.BindingContext = currentPage.BindingContext;
             }
@@ -897,7 +897,7 @@ namespace UXDivers.Gorilla
 
             if (updatePayload != null)
             {
-                ProcessTargetUpdate((UpdatePayload)updatePayload);
+                ProcessTargetUpdate(updatePayload);
                 return;
             }
 
@@ -1505,7 +1505,7 @@ namespace UXDivers.Gorilla
 
         private bool EvaluatePreconditions(Precondition[] preconditions, UpdatePayload payload, FeatureDiscoveryHelper featureDiscovery)
         {
-            var flag = true;
+            var satisfied = true;
 
             if (preconditions != null)
             {
@@ -1515,7 +1515,7 @@ namespace UXDivers.Gorilla
 
                 // Evaluation stops at the first failed precondition, so one failure produces a
                 // single issue rather than a cascade.
-                for (int idx = 0; idx < preconditions.Length && flag; idx++)
+                for (int idx = 0; idx < preconditions.Length && satisfied; idx++)
                 {
                     var precondition = preconditions[idx];
 
@@ -1524,7 +1524,7 @@ namespace UXDivers.Gorilla
                     if (precondition.mustFail != null)
                     {   // For Player errors, those that come from Server without retrieving the file
                         payload.errors = AddRuntimeError(payload.errors, precondition.mustFail);
-                        flag = false;
+                        satisfied = false;
                         continue;
                     }
 
@@ -1549,7 +1549,7 @@ namespace UXDivers.Gorilla
                                     analyzedTypeInfo = analyzedAssembly.GetType(precondition.typeCheck.typeName).GetTypeInfo();
                                 else
                                 {
-                                    flag = false;
+                                    satisfied = false;
                                     // Assemblies that cannot be resolved are handed to feature
                                     // discovery so they can be recommended to the user.
                                     featureDiscovery.AddAssembly(typeRef.assembly);
@@ -1561,10 +1561,10 @@ namespace UXDivers.Gorilla
                                 var summary = string.Format("Failed verifing type precondition. Can't load type {0}.", typeRef.typeName);
                                 var detail = string.Format("Failed to load type {4}. The reported error: {0} {1}:{2}{0}{3}", Environment.NewLine, exception.GetType().FullName, exception.Message, exception.StackTrace, typeRef.typeName);
                                 payload.errors = AddRuntimeError(payload.errors, CreateIssue(summary, detail, AreaXaml, ScopePlayer, payload.targetId, precondition.absolutePath));
-                                flag = false;
+                                satisfied = false;
                             }
 
-                            if (flag)
+                            if (satisfied)
                             {
                                 object testObject = null;
                                 TypeInfo testObjectTypeInfo = null;
@@ -1584,11 +1584,11 @@ namespace UXDivers.Gorilla
                                         var detail = string.Format("Reported error: {0} {1}:{2}{0}{3}", Environment.NewLine, exception.GetType().FullName, exception.Message, exception.StackTrace);
                                         payload.errors = AddRuntimeError(payload.errors, CreateIssue(summary, detail, AreaXaml, ScopePlayer, payload.targetId, precondition.absolutePath));
 
-                                        flag = false;
+                                        satisfied = false;
                                     }
                                 }
 
-                                if (flag)
+                                if (satisfied)
                                 {
                                     // The test object must be assignable to the checked type; a
                                     // subclass passes.
@@ -1597,7 +1597,7 @@ namespace UXDivers.Gorilla
                                         var summary = string.Format("Types do not match. Expecting a instance assignable from {0}, but found {1}.", precondition.typeCheck, testObject.GetType().FullName);
                                         payload.errors = AddRuntimeError(payload.errors, CreateIssue(summary, null, AreaXaml, ScopePlayer, payload.targetId, precondition.absolutePath));
 
-                                        flag = false;
+                                        satisfied = false;
                                     }
                                     else
                                     {
@@ -1621,7 +1621,7 @@ namespace UXDivers.Gorilla
                                                             derivedTypeInfo = analyzedAssembly.GetType(derived.derivedType.typeName).GetTypeInfo();
                                                         else
                                                         {
-                                                            flag = false;
+                                                            satisfied = false;
                                                             featureDiscovery.AddAssembly(derived.derivedType.assembly);
                                                         }
                                                     }
@@ -1632,7 +1632,7 @@ namespace UXDivers.Gorilla
                                                         var detail = string.Format("Failed to load type {4}. The reported error: {0} {1}:{2}{0}{3}", Environment.NewLine, excGetType.GetType().FullName, excGetType.Message, excGetType.StackTrace, derived.derivedType.typeName);
                                                         payload.errors = AddRuntimeError(payload.errors, CreateIssue(summary, detail, AreaXaml, ScopePlayer, payload.targetId, precondition.absolutePath));
 
-                                                        flag = false;
+                                                        satisfied = false;
                                                         break;
                                                     }
 
@@ -1651,7 +1651,7 @@ namespace UXDivers.Gorilla
                                                                 var summary = string.Format("{0}.{1} property can't be empty.", derived.derivedType.typeName, derived.notEmptyPropertyName);
                                                                 payload.errors = AddRuntimeError(payload.errors, CreateIssue(summary, null, AreaXaml, ScopePlayer, payload.targetId, precondition.absolutePath));
 
-                                                                flag = false;
+                                                                satisfied = false;
                                                             }
                                                         }
                                                         catch (Exception excGetProperty)
@@ -1661,7 +1661,7 @@ namespace UXDivers.Gorilla
                                                             var detail = string.Format("Failed resolving property {4}. The reported error: {0} {1}:{2}{0}{3}", Environment.NewLine, excGetProperty.GetType().FullName, excGetProperty.Message, excGetProperty.StackTrace, derived.notEmptyPropertyName);
                                                             payload.errors = AddRuntimeError(payload.errors, CreateIssue(summary, detail, AreaXaml, ScopePlayer, payload.targetId, precondition.absolutePath));
 
-                                                            flag = false;
+                                                            satisfied = false;
                                                             break;
                                                         }
                                                     }
@@ -1674,7 +1674,7 @@ namespace UXDivers.Gorilla
                                                 var detail = string.Format("Failed to evaluate derived type specific precondition. The reported error: {0} {1}:{2}{0}{3}", Environment.NewLine, exceptionDerived.GetType().FullName, exceptionDerived.Message, exceptionDerived.StackTrace);
                                                 payload.errors = AddRuntimeError(payload.errors, CreateIssue(summary, detail, AreaXaml, ScopePlayer, payload.targetId, precondition.absolutePath));
 
-                                                flag = false;
+                                                satisfied = false;
 
                                                 GorillaCriticalException.ElevateIfCritical(exceptionDerived);
                                             }
@@ -1691,7 +1691,7 @@ namespace UXDivers.Gorilla
                         BuildXamlLoadingExceptionHumanReadableMessage(exception, precondition.fileName, true, out summary, out detail);
                         payload.errors = AddRuntimeError(payload.errors, CreateIssue(summary, detail, AreaXaml, ScopePlayer, payload.targetId, precondition.absolutePath));
 
-                        flag = false;
+                        satisfied = false;
 
                         UnhandledExceptionReporter.ReportException(summary, exception).Forget();
 
@@ -1704,7 +1704,7 @@ namespace UXDivers.Gorilla
                 Logger.LogVerbose("[Coordinator] Precondition evaluation completed.");
             }
 
-            return flag;
+            return satisfied;
         }
 
         private static void BuildXamlLoadingExceptionHumanReadableMessage(Exception exception, string fileName, bool fromPre, out string summary, out string detail)
