@@ -64,14 +64,14 @@ namespace UXDivers.Gorilla
 			{
 				if (_ImageService == null)
 				{
-					var sl = DependencyService.Get<IImageServiceLocator>();
-					if (sl == null)
+					var locator = DependencyService.Get<IImageServiceLocator>();
+					if (locator == null)
 					{
 						Logger.LogError(SR.MissingDependencyService, "IImageServiceLocator");
 					}
 					else
 					{
-						_ImageService = sl.Service;
+						_ImageService = locator.Service;
 
 						var configuration = new Configuration()
 						{
@@ -127,7 +127,7 @@ namespace UXDivers.Gorilla
 		private static void SetupLoading(VisualElement imageHolder)
 		{
 			// Slots 1 to 5 are checked on attach. A slot with no target property name is skipped.
-			for (int index = 1; index <= 5; ++index) 
+			for (int index = 1; index <= ImageProperties.MaxImageCount; ++index) 
 			{
 				SetupLoading(imageHolder, index);
 			}
@@ -412,8 +412,7 @@ namespace UXDivers.Gorilla
 				// through to the default postfix, except for page icons, which always use High.
 				if (forcedResolution >= 0 && forcedResolution <= 5)
 				{
-					var res = (HostResolution)forcedResolution;
-					platform = Host.GetPlatformImagePostfix(res);
+					platform = Host.GetPlatformImagePostfix((HostResolution)forcedResolution);
 					Logger.LogVerbose("Forcing {0} resolution for image {1}", platform, imageName);
 				}
 				else if (imageHolder is Page && ImageProperties.GetImagePropertyName(imageHolder, index) == "Icon")
