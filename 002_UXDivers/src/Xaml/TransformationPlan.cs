@@ -13,20 +13,20 @@ namespace UXDivers.Xaml
 			_stages = new List<Stage>();
 		}
 
-		public Stage AddStage(string name, ITransformation[] transfs, int index = -1)
+		public Stage AddStage(string name, ITransformation[] transformations, int index = -1)
 		{
-			var s = new Stage(name, transfs);
+			var stage = new Stage(name, transformations);
 			// An index of -1 or one past the end appends; any other index goes to List.Insert, so
 			// a negative index other than -1 throws.
 			if (index == -1 || index >= _stages.Count)
 			{
-				_stages.Add(s);
+				_stages.Add(stage);
 			}
 			else
 			{
-				_stages.Insert(index, s);
+				_stages.Insert(index, stage);
 			}
-			return s;
+			return stage;
 		}
 
 		public IReadOnlyList<Stage> Stages
