@@ -45,7 +45,7 @@ namespace UXDivers.Gorilla.SDK
 				.WithUrl(new Uri(serverAddress, HubPath), options =>
 				{
 					if (transports != Transports.Any)
-						options.Transports = (HttpTransportType)(int)transports;
+						options.Transports = (HttpTransportType)transports;
 				})
 				.Build();
 			_connection = connection;
