@@ -121,9 +121,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             // The reference number is appended unescaped. A value containing '&', '#', spaces or
             // braces changes the query or makes the string.Format below throw, so only plain
             // reference codes belong here.
-            string ServicePackGetDependentsURL = "api/RideSharing/RideShare/GetBookingInfo?bookingReferenceNo=" + bookingReferenceNo;
+            string ServicePackGetURL = "api/RideSharing/RideShare/GetBookingInfo?bookingReferenceNo=" + bookingReferenceNo;
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             // No Authorization header is set here, so the request carries whatever token an
             // earlier call on this instance left on the client, if any.
@@ -200,9 +200,9 @@ namespace BelviZa.Helpers.NorlelorRelated
                 return false;
             }
 
-            string bookingPostURL = "api/driver/DriverAccount/UploadProfilePhoto";
+            string profilePhotoPostURL = "api/driver/DriverAccount/UploadProfilePhoto";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + bookingPostURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + profilePhotoPostURL, string.Empty));
 
 
            MultipartFormDataContent contentMultiPartData = new MultipartFormDataContent();
@@ -303,9 +303,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverAccount/GetWalletHistory";
+            string ServicePackGetURL = "api/driver/DriverAccount/GetWalletHistory";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
             response = await _client.GetAsync(uri);
@@ -339,9 +339,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverAccount/GetWalletInfo";
+            string ServicePackGetURL = "api/driver/DriverAccount/GetWalletInfo";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
 
@@ -376,9 +376,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverAccount/GetMyPassenger";
+            string ServicePackGetURL = "api/driver/DriverAccount/GetMyPassenger";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
             response = await _client.GetAsync(uri);
@@ -455,9 +455,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             #endregion
 
 
-            string ServicePackGetDependentsURL = "api/driver/DriverAccount/GetActivationStatus";
+            string ServicePackGetURL = "api/driver/DriverAccount/GetActivationStatus";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
 
@@ -530,9 +530,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverJob/GetMyJob";
+            string ServicePackGetURL = "api/driver/DriverJob/GetMyJob";
            
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
            
@@ -562,14 +562,14 @@ namespace BelviZa.Helpers.NorlelorRelated
             // ProfilePhotoFilePath. The resulting name is the bare file name only when both
             // strings share the same directory prefix. For example, with
             // "/storage/NORLELOR/p1.jpg" in both, the index is 17 and the name is "p1.jpg".
-            HttpContent icContent = new StreamContent(profileImgViewModel.UploadedFile.GetStream());
-            icContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
+            HttpContent profilePhotoContent = new StreamContent(profileImgViewModel.UploadedFile.GetStream());
+            profilePhotoContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
             {
                 Name = "UploadedFile",
                 FileName = profileImgViewModel.ProfilePhotoFilePath.Substring(profileImgViewModel.UploadedFile.Path.LastIndexOf('/') + 1)
             };
-            icContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
-            contentMultiPartData.Add(icContent);
+            profilePhotoContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
+            contentMultiPartData.Add(profilePhotoContent);
         }
 
         /// <summary>
@@ -702,9 +702,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackPostURL = "api/driver/DriverReferral/InvitePassenger";
+            string ServicePackGetURL = "api/driver/DriverReferral/InvitePassenger";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackPostURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
 
@@ -822,9 +822,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverJob/GetMyJob";
+            string ServicePackGetURL = "api/driver/DriverJob/GetMyJob";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
            
@@ -939,9 +939,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverJob/GetIncomingJob";
+            string ServicePackGetURL = "api/driver/DriverJob/GetIncomingJob";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
            
@@ -1225,14 +1225,14 @@ namespace BelviZa.Helpers.NorlelorRelated
         {
             string filename = carRegistrationViewModel.CarPhotoFilePath.Substring(carRegistrationViewModel.CarPhoto.Path.LastIndexOf('/') + 1);
 
-            HttpContent icContent = new StreamContent(carRegistrationViewModel.CarPhoto.GetStream());
-            icContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
+            HttpContent carPhotoContent = new StreamContent(carRegistrationViewModel.CarPhoto.GetStream());
+            carPhotoContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
             {
                 Name = "CarPhoto",
                 FileName = carRegistrationViewModel.CarPhotoFilePath.Substring(carRegistrationViewModel.CarPhoto.Path.LastIndexOf('/') + 1)
             };
-            icContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
-            contentMultiPartData.Add(icContent);
+            carPhotoContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
+            contentMultiPartData.Add(carPhotoContent);
 
             HttpContent grantFileContent = new StreamContent(carRegistrationViewModel.GrantFile.GetStream());
             grantFileContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
@@ -1256,15 +1256,15 @@ namespace BelviZa.Helpers.NorlelorRelated
             contentMultiPartData.Add(insuranceFileContent);
 
 
-            HttpContent pukInspecttionfileContent = new StreamContent(carRegistrationViewModel.PuspakomInspectionFile.GetStream());
-            pukInspecttionfileContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
+            HttpContent puspakomInspectionFileContent = new StreamContent(carRegistrationViewModel.PuspakomInspectionFile.GetStream());
+            puspakomInspectionFileContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
             {
                 Name = "PuspakomInspectionFile",
                 FileName = carRegistrationViewModel.PuspakomInspectionFileUrl.Substring(carRegistrationViewModel.PuspakomInspectionFile.Path.LastIndexOf('/') + 1)
             };
 
-            pukInspecttionfileContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
-            contentMultiPartData.Add(pukInspecttionfileContent);
+            puspakomInspectionFileContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
+            contentMultiPartData.Add(puspakomInspectionFileContent);
 
 
             HttpContent roadTaxfileContent = new StreamContent(carRegistrationViewModel.RoadTaxFile.GetStream());
@@ -1355,9 +1355,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverAccount/GetMyProfile";
+            string ServicePackGetURL = "api/driver/DriverAccount/GetMyProfile";
           
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
 
@@ -1431,8 +1431,8 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
             
-            string ServicePackPostURL = "api/driver/Friends/GetAllFriends";
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackPostURL, string.Empty));
+            string ServicePackGetURL = "api/driver/Friends/GetAllFriends";
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
             response = await _client.GetAsync(uri);
@@ -1603,7 +1603,7 @@ namespace BelviZa.Helpers.NorlelorRelated
         /// Deletes one emergency contact. The id is posted as a bare JSON number (for example, 5),
         /// not wrapped in an object, so the server action must bind its body directly to an int.
         /// </summary>
-        internal async Task<bool> ContactRemovedAsync(int SelectedFriendID)
+        internal async Task<bool> ContactRemovedAsync(int SelectedContactID)
         {
             if (!NorlelorGlobalClass.IsInternetOn())
             {
@@ -1621,7 +1621,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             HttpResponseMessage response = null;
 
-            HttpContent content = new StringContent(JsonConvert.SerializeObject(SelectedFriendID), Encoding.UTF8, "application/json");
+            HttpContent content = new StringContent(JsonConvert.SerializeObject(SelectedContactID), Encoding.UTF8, "application/json");
 
             response = await _client.PostAsync(uri, content);
 
@@ -1730,9 +1730,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/Driver/EmergencyContact/GetContactList";
+            string ServicePackGetURL = "api/Driver/EmergencyContact/GetContactList";
           
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
            
@@ -1768,9 +1768,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/Booking/BookingProcess/GetBookingPreDefinedInfo";
+            string ServicePackGetURL = "api/Booking/BookingProcess/GetBookingPreDefinedInfo";
            
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
 

@@ -3,10 +3,9 @@ using Xamarin.Forms;
 namespace BelviZa.Helpers.NorlelorRelated
 {
     /// <summary>
-    /// The type parameter is named DriverSearchViewModel but is only a generic placeholder; the
-    /// class has no members.
+    /// A generic placeholder for data that can be selected; the class has no members.
     /// </summary>
-    public class SelectableData<DriverSearchViewModel>
+    public class SelectableData<T>
     {
         public SelectableData()
         {
