@@ -133,9 +133,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<DriverJobViewModel>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<DriverJobViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -313,9 +311,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<List<DriverWalletTransactionViewModel>>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverWalletTransactionViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -350,9 +346,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<DriverWalletInfoViewModel>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<DriverWalletInfoViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -386,8 +380,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<List<MyPassengerViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<MyPassengerViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -466,9 +459,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<DriverActivationStatusViewModel>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<DriverActivationStatusViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -540,9 +531,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                ObservableCollection<DriverJobViewModel> returnedModel = new ObservableCollection<DriverJobViewModel>();
-                returnedModel = JsonConvert.DeserializeObject<ObservableCollection<DriverJobViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<ObservableCollection<DriverJobViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -599,9 +588,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                BookedCarInfoViewModel returnedModel = new BookedCarInfoViewModel();
-                returnedModel = JsonConvert.DeserializeObject<BookedCarInfoViewModel>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<BookedCarInfoViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -638,9 +625,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                DriverBookingViewModel returnedModel = new DriverBookingViewModel();
-                returnedModel = JsonConvert.DeserializeObject<DriverBookingViewModel>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<DriverBookingViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -676,9 +661,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                List<PassengerSearchViewModel> returnedResult = new List<PassengerSearchViewModel>();
-                returnedResult = JsonConvert.DeserializeObject<List<PassengerSearchViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedResult;
+                return JsonConvert.DeserializeObject<List<PassengerSearchViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -712,9 +695,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                InvitePassengerViewModel returnedResult = new InvitePassengerViewModel();
-                returnedResult = JsonConvert.DeserializeObject<InvitePassengerViewModel>(await response.Content.ReadAsStringAsync());
-                return returnedResult;
+                return JsonConvert.DeserializeObject<InvitePassengerViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -833,8 +814,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<List<DriverJobViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverJobViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -949,8 +929,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                var returnedModel = JsonConvert.DeserializeObject<List<IncomingJobViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<IncomingJobViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1097,8 +1076,6 @@ namespace BelviZa.Helpers.NorlelorRelated
             // Each file name is derived the same way as in AddProfileImageFilesToMultiPartData:
             // the index comes from the MediaFile's Path and is applied to the matching ...FilePath
             // string, so both must share the same directory prefix.
-            string filename = item.ICFilePath.Substring(item.IC.Path.LastIndexOf('/') + 1);
-
             // GetStream opens a stream that StreamContent reads only when the request is sent. All
             // four MediaFiles must stay undisposed until PostAsync finishes.
             HttpContent icContent = new StreamContent(item.IC.GetStream());
@@ -1223,8 +1200,6 @@ namespace BelviZa.Helpers.NorlelorRelated
         /// </summary>
         private void AddCarImageFilesToMultiPartData(CarRegistrationViewModel carRegistrationViewModel, ref MultipartFormDataContent contentMultiPartData)
         {
-            string filename = carRegistrationViewModel.CarPhotoFilePath.Substring(carRegistrationViewModel.CarPhoto.Path.LastIndexOf('/') + 1);
-
             HttpContent carPhotoContent = new StreamContent(carRegistrationViewModel.CarPhoto.GetStream());
             carPhotoContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
             {
@@ -1332,9 +1307,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             };
 
 
-            MediaFile file = await CrossMedia.Current.TakePhotoAsync(mediaOptions);
-
-            return file;
+            return await CrossMedia.Current.TakePhotoAsync(mediaOptions);
         }
 
         /// <summary>
@@ -1365,8 +1338,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                var returnedModel = JsonConvert.DeserializeObject<DriverProfileViewModel>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<DriverProfileViewModel>(await response.Content.ReadAsStringAsync());
                 
             }
             else
@@ -1405,10 +1377,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                List<DriverSearchViewModel> returnedModel = new List<DriverSearchViewModel>();
-                returnedModel = JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1439,10 +1408,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                List<DriverSearchViewModel> returnedModel = new List<DriverSearchViewModel>();
-                returnedModel = JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1477,9 +1443,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                List<DriverSearchViewModel> returnedModel = new List<DriverSearchViewModel>();
-                returnedModel = JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1514,9 +1478,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                List<DriverSearchViewModel> returnedModel = new List<DriverSearchViewModel>();
-                returnedModel = JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1741,8 +1703,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<List<EmergencyContactViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<EmergencyContactViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1778,8 +1739,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                var returnedModel = JsonConvert.DeserializeObject<BookingPreDefinedInfo>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<BookingPreDefinedInfo>(await response.Content.ReadAsStringAsync());
             }
             else
             {
