@@ -54,7 +54,7 @@ namespace BelviZa
 
         private async Task GetCarImage(DriverProfileViewModel bGetDriverData)
 		{
-            var imageByteArray = await driverHelper.GetCars(bGetDriverData.CarsList);
+            var imageByteArray = await driverHelper.GetFirstCarImg(bGetDriverData.CarsList);
 
             if (imageByteArray != null)
             {

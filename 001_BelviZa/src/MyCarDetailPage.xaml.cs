@@ -60,7 +60,7 @@ namespace BelviZa
 
         private async void GetCarImageAsync(List<CarInfoViewModel> carsList)
         {
-            var imageByteArray = await driverHelper.GetCars(carsList);
+            var imageByteArray = await driverHelper.GetFirstCarImg(carsList);
             if (imageByteArray != null)
             {
                 CarImageSelected = imageByteArray;

@@ -222,7 +222,7 @@ namespace BelviZa
         {
             try
             {
-                GetjobDataList = await driverHelper.GetDriverAllJobs_Test();
+                GetjobDataList = await driverHelper.GetDriverAllJobsObservable();
                 if (GetjobDataList != null)
                 {
                     ListAllJobs.ItemsSource = null;

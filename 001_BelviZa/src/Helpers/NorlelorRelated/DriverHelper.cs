@@ -510,7 +510,7 @@ namespace BelviZa.Helpers.NorlelorRelated
         /// Same endpoint as GetDriverAllJobs, deserialized straight into an ObservableCollection so
         /// a bound list view can observe later adds and removes without copying.
         /// </summary>
-        internal async Task<ObservableCollection<DriverJobViewModel>> GetDriverAllJobs_Test()
+        internal async Task<ObservableCollection<DriverJobViewModel>> GetDriverAllJobsObservable()
         {
             if (!NorlelorGlobalClass.IsInternetOn())
             {
@@ -980,7 +980,7 @@ namespace BelviZa.Helpers.NorlelorRelated
         /// empty list throws ArgumentOutOfRangeException before any request is made, and a null
         /// list throws NullReferenceException.
         /// </summary>
-        internal async Task<byte[]> GetCars(List<CarInfoViewModel> carsList)
+        internal async Task<byte[]> GetFirstCarImg(List<CarInfoViewModel> carsList)
         {
             _client = new HttpClient();
 
