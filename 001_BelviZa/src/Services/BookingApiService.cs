@@ -43,7 +43,7 @@ namespace BelviZa.Services
 
 			using (HttpClient httpClient = this.CreateClient())        
 			{
-				responseMessage = await httpClient.GetAsync($"{"api/RideSharing/RideShare/GetBookingInfo?bookingReferenceNo="}{bookingReferenceNo}").ConfigureAwait(false);
+				responseMessage = await httpClient.GetAsync($"api/RideSharing/RideShare/GetBookingInfo?bookingReferenceNo={bookingReferenceNo}").ConfigureAwait(false);
 			}
 			
 			return responseMessage;

@@ -948,7 +948,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             string itemPhotoPath = NorlelorGlobalClass.API_BaseURL + "api/Driver/Car/GetCarFile";
 
-            Uri uri = new Uri(string.Format(itemPhotoPath + $"?carId={selectedCar.CarId}&fileType={"CarPhoto"}", string.Empty));
+            Uri uri = new Uri(string.Format(itemPhotoPath + $"?carId={selectedCar.CarId}&fileType=CarPhoto", string.Empty));
 
             var token = Application.Current.Properties["Token"].ToString();
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token ?? string.Empty);
@@ -986,7 +986,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             string itemPhotoPath = NorlelorGlobalClass.API_BaseURL + "api/Driver/Car/GetCarFile";
 
-            Uri uri = new Uri(string.Format(itemPhotoPath + $"?carId={carsList[0].CarId}&fileType={"CarPhoto"}", string.Empty));
+            Uri uri = new Uri(string.Format(itemPhotoPath + $"?carId={carsList[0].CarId}&fileType=CarPhoto", string.Empty));
 
             var token = Application.Current.Properties["Token"].ToString();
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token ?? string.Empty);
