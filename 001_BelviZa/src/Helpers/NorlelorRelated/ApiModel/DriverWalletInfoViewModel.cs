@@ -36,7 +36,7 @@ namespace BelviZa.Helpers.NorlelorRelated.ApiModel
         {
             get
             {
-                string forDriverDebitCreditCusomised = "";
+                string driverDebitCreditText = "";
 
                 // Any CurrentDriverType other than these two values yields an empty string.
                 if (CurrentDriverType.Equals("ActualDriver", StringComparison.OrdinalIgnoreCase))
@@ -48,11 +48,11 @@ namespace BelviZa.Helpers.NorlelorRelated.ApiModel
                         // the same driver.
                         if (IntroducerDriverId == ActualDriverId)
                         {
-                            forDriverDebitCreditCusomised = "- " + DobgrossIncomeFromActualDriverDebit;
+                            driverDebitCreditText = "- " + DobgrossIncomeFromActualDriverDebit;
                         }
                         else 
                         {
-                            forDriverDebitCreditCusomised = DobgrossIncomeFromActualDriverDebit.ToString();
+                            driverDebitCreditText = DobgrossIncomeFromActualDriverDebit.ToString();
                         }
                         
                     }
@@ -62,24 +62,24 @@ namespace BelviZa.Helpers.NorlelorRelated.ApiModel
                         // Both debits are summed, e.g. commission 2 and gross income 5 give "- 7".
                         // A null commission (no introducer) counts as zero; a null gross income
                         // makes the sum null, and only "- " is shown.
-                        forDriverDebitCreditCusomised = "- " + ((IntroducerCommissionDebit ?? 0) + DobgrossIncomeFromActualDriverDebit);
+                        driverDebitCreditText = "- " + ((IntroducerCommissionDebit ?? 0) + DobgrossIncomeFromActualDriverDebit);
                     }
                 }
                 else if (CurrentDriverType.Equals("DefaultDriver", StringComparison.OrdinalIgnoreCase))
                 {
                     if ((IntroducerNetIncomeCredit ?? 0) <= 0)
                     {
-                        forDriverDebitCreditCusomised = IntroducerNetIncomeCredit.ToString();
+                        driverDebitCreditText = IntroducerNetIncomeCredit.ToString();
                     }
                     else
                     {
                         // A credit of 3 shows as "+ 3". Zero or negative values are shown unsigned
                         // by the branch above.
-                        forDriverDebitCreditCusomised = "+ " + IntroducerNetIncomeCredit;
+                        driverDebitCreditText = "+ " + IntroducerNetIncomeCredit;
                     }
                 }
 
-                return forDriverDebitCreditCusomised;
+                return driverDebitCreditText;
             }
         }
 
