@@ -121,9 +121,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             // The reference number is appended unescaped. A value containing '&', '#', spaces or
             // braces changes the query or makes the string.Format below throw, so only plain
             // reference codes belong here.
-            string ServicePackGetDependentsURL = "api/RideSharing/RideShare/GetBookingInfo?bookingReferenceNo=" + bookingReferenceNo;
+            string ServicePackGetURL = "api/RideSharing/RideShare/GetBookingInfo?bookingReferenceNo=" + bookingReferenceNo;
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             // No Authorization header is set here, so the request carries whatever token an
             // earlier call on this instance left on the client, if any.
@@ -133,9 +133,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<DriverJobViewModel>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<DriverJobViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -200,9 +198,9 @@ namespace BelviZa.Helpers.NorlelorRelated
                 return false;
             }
 
-            string bookingPostURL = "api/driver/DriverAccount/UploadProfilePhoto";
+            string profilePhotoPostURL = "api/driver/DriverAccount/UploadProfilePhoto";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + bookingPostURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + profilePhotoPostURL, string.Empty));
 
 
            MultipartFormDataContent contentMultiPartData = new MultipartFormDataContent();
@@ -303,9 +301,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverAccount/GetWalletHistory";
+            string ServicePackGetURL = "api/driver/DriverAccount/GetWalletHistory";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
             response = await _client.GetAsync(uri);
@@ -313,9 +311,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<List<DriverWalletTransactionViewModel>>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverWalletTransactionViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -339,9 +335,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverAccount/GetWalletInfo";
+            string ServicePackGetURL = "api/driver/DriverAccount/GetWalletInfo";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
 
@@ -350,9 +346,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<DriverWalletInfoViewModel>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<DriverWalletInfoViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -376,9 +370,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverAccount/GetMyPassenger";
+            string ServicePackGetURL = "api/driver/DriverAccount/GetMyPassenger";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
             response = await _client.GetAsync(uri);
@@ -386,8 +380,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<List<MyPassengerViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<MyPassengerViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -455,9 +448,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             #endregion
 
 
-            string ServicePackGetDependentsURL = "api/driver/DriverAccount/GetActivationStatus";
+            string ServicePackGetURL = "api/driver/DriverAccount/GetActivationStatus";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
 
@@ -466,9 +459,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<DriverActivationStatusViewModel>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<DriverActivationStatusViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -519,7 +510,7 @@ namespace BelviZa.Helpers.NorlelorRelated
         /// Same endpoint as GetDriverAllJobs, deserialized straight into an ObservableCollection so
         /// a bound list view can observe later adds and removes without copying.
         /// </summary>
-        internal async Task<ObservableCollection<DriverJobViewModel>> GetDriverAllJobs_Test()
+        internal async Task<ObservableCollection<DriverJobViewModel>> GetDriverAllJobsObservable()
         {
             if (!NorlelorGlobalClass.IsInternetOn())
             {
@@ -530,9 +521,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverJob/GetMyJob";
+            string ServicePackGetURL = "api/driver/DriverJob/GetMyJob";
            
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
            
@@ -540,9 +531,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                ObservableCollection<DriverJobViewModel> returnedModel = new ObservableCollection<DriverJobViewModel>();
-                returnedModel = JsonConvert.DeserializeObject<ObservableCollection<DriverJobViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<ObservableCollection<DriverJobViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -562,14 +551,14 @@ namespace BelviZa.Helpers.NorlelorRelated
             // ProfilePhotoFilePath. The resulting name is the bare file name only when both
             // strings share the same directory prefix. For example, with
             // "/storage/NORLELOR/p1.jpg" in both, the index is 17 and the name is "p1.jpg".
-            HttpContent icContent = new StreamContent(profileImgViewModel.UploadedFile.GetStream());
-            icContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
+            HttpContent profilePhotoContent = new StreamContent(profileImgViewModel.UploadedFile.GetStream());
+            profilePhotoContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
             {
                 Name = "UploadedFile",
                 FileName = profileImgViewModel.ProfilePhotoFilePath.Substring(profileImgViewModel.UploadedFile.Path.LastIndexOf('/') + 1)
             };
-            icContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
-            contentMultiPartData.Add(icContent);
+            profilePhotoContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
+            contentMultiPartData.Add(profilePhotoContent);
         }
 
         /// <summary>
@@ -599,9 +588,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                BookedCarInfoViewModel returnedModel = new BookedCarInfoViewModel();
-                returnedModel = JsonConvert.DeserializeObject<BookedCarInfoViewModel>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<BookedCarInfoViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -638,9 +625,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                DriverBookingViewModel returnedModel = new DriverBookingViewModel();
-                returnedModel = JsonConvert.DeserializeObject<DriverBookingViewModel>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<DriverBookingViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -676,9 +661,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                List<PassengerSearchViewModel> returnedResult = new List<PassengerSearchViewModel>();
-                returnedResult = JsonConvert.DeserializeObject<List<PassengerSearchViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedResult;
+                return JsonConvert.DeserializeObject<List<PassengerSearchViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -702,9 +685,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackPostURL = "api/driver/DriverReferral/InvitePassenger";
+            string ServicePackGetURL = "api/driver/DriverReferral/InvitePassenger";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackPostURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
 
@@ -712,9 +695,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                InvitePassengerViewModel returnedResult = new InvitePassengerViewModel();
-                returnedResult = JsonConvert.DeserializeObject<InvitePassengerViewModel>(await response.Content.ReadAsStringAsync());
-                return returnedResult;
+                return JsonConvert.DeserializeObject<InvitePassengerViewModel>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -822,9 +803,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverJob/GetMyJob";
+            string ServicePackGetURL = "api/driver/DriverJob/GetMyJob";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
            
@@ -833,8 +814,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<List<DriverJobViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverJobViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -939,9 +919,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverJob/GetIncomingJob";
+            string ServicePackGetURL = "api/driver/DriverJob/GetIncomingJob";
 
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
            
@@ -949,8 +929,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                var returnedModel = JsonConvert.DeserializeObject<List<IncomingJobViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<IncomingJobViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -969,7 +948,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             string itemPhotoPath = NorlelorGlobalClass.API_BaseURL + "api/Driver/Car/GetCarFile";
 
-            Uri uri = new Uri(string.Format(itemPhotoPath + $"?carId={selectedCar.CarId}&fileType={"CarPhoto"}", string.Empty));
+            Uri uri = new Uri(string.Format(itemPhotoPath + $"?carId={selectedCar.CarId}&fileType=CarPhoto", string.Empty));
 
             var token = Application.Current.Properties["Token"].ToString();
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token ?? string.Empty);
@@ -1001,13 +980,13 @@ namespace BelviZa.Helpers.NorlelorRelated
         /// empty list throws ArgumentOutOfRangeException before any request is made, and a null
         /// list throws NullReferenceException.
         /// </summary>
-        internal async Task<byte[]> GetCars(List<CarInfoViewModel> carsList)
+        internal async Task<byte[]> GetFirstCarImg(List<CarInfoViewModel> carsList)
         {
             _client = new HttpClient();
 
             string itemPhotoPath = NorlelorGlobalClass.API_BaseURL + "api/Driver/Car/GetCarFile";
 
-            Uri uri = new Uri(string.Format(itemPhotoPath + $"?carId={carsList[0].CarId}&fileType={"CarPhoto"}", string.Empty));
+            Uri uri = new Uri(string.Format(itemPhotoPath + $"?carId={carsList[0].CarId}&fileType=CarPhoto", string.Empty));
 
             var token = Application.Current.Properties["Token"].ToString();
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token ?? string.Empty);
@@ -1097,8 +1076,6 @@ namespace BelviZa.Helpers.NorlelorRelated
             // Each file name is derived the same way as in AddProfileImageFilesToMultiPartData:
             // the index comes from the MediaFile's Path and is applied to the matching ...FilePath
             // string, so both must share the same directory prefix.
-            string filename = item.ICFilePath.Substring(item.IC.Path.LastIndexOf('/') + 1);
-
             // GetStream opens a stream that StreamContent reads only when the request is sent. All
             // four MediaFiles must stay undisposed until PostAsync finishes.
             HttpContent icContent = new StreamContent(item.IC.GetStream());
@@ -1223,16 +1200,14 @@ namespace BelviZa.Helpers.NorlelorRelated
         /// </summary>
         private void AddCarImageFilesToMultiPartData(CarRegistrationViewModel carRegistrationViewModel, ref MultipartFormDataContent contentMultiPartData)
         {
-            string filename = carRegistrationViewModel.CarPhotoFilePath.Substring(carRegistrationViewModel.CarPhoto.Path.LastIndexOf('/') + 1);
-
-            HttpContent icContent = new StreamContent(carRegistrationViewModel.CarPhoto.GetStream());
-            icContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
+            HttpContent carPhotoContent = new StreamContent(carRegistrationViewModel.CarPhoto.GetStream());
+            carPhotoContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
             {
                 Name = "CarPhoto",
                 FileName = carRegistrationViewModel.CarPhotoFilePath.Substring(carRegistrationViewModel.CarPhoto.Path.LastIndexOf('/') + 1)
             };
-            icContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
-            contentMultiPartData.Add(icContent);
+            carPhotoContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
+            contentMultiPartData.Add(carPhotoContent);
 
             HttpContent grantFileContent = new StreamContent(carRegistrationViewModel.GrantFile.GetStream());
             grantFileContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
@@ -1256,15 +1231,15 @@ namespace BelviZa.Helpers.NorlelorRelated
             contentMultiPartData.Add(insuranceFileContent);
 
 
-            HttpContent pukInspecttionfileContent = new StreamContent(carRegistrationViewModel.PuspakomInspectionFile.GetStream());
-            pukInspecttionfileContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
+            HttpContent puspakomInspectionFileContent = new StreamContent(carRegistrationViewModel.PuspakomInspectionFile.GetStream());
+            puspakomInspectionFileContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
             {
                 Name = "PuspakomInspectionFile",
                 FileName = carRegistrationViewModel.PuspakomInspectionFileUrl.Substring(carRegistrationViewModel.PuspakomInspectionFile.Path.LastIndexOf('/') + 1)
             };
 
-            pukInspecttionfileContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
-            contentMultiPartData.Add(pukInspecttionfileContent);
+            puspakomInspectionFileContent.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
+            contentMultiPartData.Add(puspakomInspectionFileContent);
 
 
             HttpContent roadTaxfileContent = new StreamContent(carRegistrationViewModel.RoadTaxFile.GetStream());
@@ -1332,9 +1307,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             };
 
 
-            MediaFile file = await CrossMedia.Current.TakePhotoAsync(mediaOptions);
-
-            return file;
+            return await CrossMedia.Current.TakePhotoAsync(mediaOptions);
         }
 
         /// <summary>
@@ -1355,9 +1328,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/driver/DriverAccount/GetMyProfile";
+            string ServicePackGetURL = "api/driver/DriverAccount/GetMyProfile";
           
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
 
@@ -1365,8 +1338,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                var returnedModel = JsonConvert.DeserializeObject<DriverProfileViewModel>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<DriverProfileViewModel>(await response.Content.ReadAsStringAsync());
                 
             }
             else
@@ -1405,10 +1377,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                List<DriverSearchViewModel> returnedModel = new List<DriverSearchViewModel>();
-                returnedModel = JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1431,18 +1400,15 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
             
-            string ServicePackPostURL = "api/driver/Friends/GetAllFriends";
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackPostURL, string.Empty));
+            string ServicePackGetURL = "api/driver/Friends/GetAllFriends";
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
             response = await _client.GetAsync(uri);
 
             if (response.IsSuccessStatusCode)
             {
-                List<DriverSearchViewModel> returnedModel = new List<DriverSearchViewModel>();
-                returnedModel = JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
-
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1477,9 +1443,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                List<DriverSearchViewModel> returnedModel = new List<DriverSearchViewModel>();
-                returnedModel = JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1514,9 +1478,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                List<DriverSearchViewModel> returnedModel = new List<DriverSearchViewModel>();
-                returnedModel = JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<DriverSearchViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1603,7 +1565,7 @@ namespace BelviZa.Helpers.NorlelorRelated
         /// Deletes one emergency contact. The id is posted as a bare JSON number (for example, 5),
         /// not wrapped in an object, so the server action must bind its body directly to an int.
         /// </summary>
-        internal async Task<bool> ContactRemovedAsync(int SelectedFriendID)
+        internal async Task<bool> ContactRemovedAsync(int SelectedContactID)
         {
             if (!NorlelorGlobalClass.IsInternetOn())
             {
@@ -1621,7 +1583,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             HttpResponseMessage response = null;
 
-            HttpContent content = new StringContent(JsonConvert.SerializeObject(SelectedFriendID), Encoding.UTF8, "application/json");
+            HttpContent content = new StringContent(JsonConvert.SerializeObject(SelectedContactID), Encoding.UTF8, "application/json");
 
             response = await _client.PostAsync(uri, content);
 
@@ -1730,9 +1692,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/Driver/EmergencyContact/GetContactList";
+            string ServicePackGetURL = "api/Driver/EmergencyContact/GetContactList";
           
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
            
@@ -1741,8 +1703,7 @@ namespace BelviZa.Helpers.NorlelorRelated
             if (response.IsSuccessStatusCode)
 
             {
-                var returnedModel = JsonConvert.DeserializeObject<List<EmergencyContactViewModel>>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<List<EmergencyContactViewModel>>(await response.Content.ReadAsStringAsync());
             }
             else
             {
@@ -1768,9 +1729,9 @@ namespace BelviZa.Helpers.NorlelorRelated
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Application.Current.Properties["Token"].ToString());
             #endregion
 
-            string ServicePackGetDependentsURL = "api/Booking/BookingProcess/GetBookingPreDefinedInfo";
+            string ServicePackGetURL = "api/Booking/BookingProcess/GetBookingPreDefinedInfo";
            
-            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetDependentsURL, string.Empty));
+            Uri uri = new Uri(string.Format(NorlelorGlobalClass.API_BaseURL + ServicePackGetURL, string.Empty));
 
             HttpResponseMessage response = null;
 
@@ -1778,8 +1739,7 @@ namespace BelviZa.Helpers.NorlelorRelated
 
             if (response.IsSuccessStatusCode)
             {
-                var returnedModel = JsonConvert.DeserializeObject<BookingPreDefinedInfo>(await response.Content.ReadAsStringAsync());
-                return returnedModel;
+                return JsonConvert.DeserializeObject<BookingPreDefinedInfo>(await response.Content.ReadAsStringAsync());
             }
             else
             {
