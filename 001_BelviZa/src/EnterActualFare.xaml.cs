@@ -13,13 +13,13 @@ using Constant = BelviZa.Helpers.NorlelorRelated.Constant;
 
 namespace BelviZa
 {
-	public partial class EnterAcualFare : PopupPage
+	public partial class EnterActualFare : PopupPage
 	{
 		DriverJobViewModel _driverJobViewModel;
 		BookingActionExecutionViewModel bookingActionExecutionViewModel;
 		DriverHelper driverHelper;
 		Services.IFirebaseCloudMessagingApiService fcmApiService;
-		public EnterAcualFare(DriverJobViewModel driverJobViewModel)
+		public EnterActualFare(DriverJobViewModel driverJobViewModel)
 		{
 			InitializeComponent();
 
@@ -27,7 +27,7 @@ namespace BelviZa
             driverHelper = new DriverHelper();
             fcmApiService = new Services.FirebaseCloudMessagingApiService();
 		}
-		public EnterAcualFare()
+		public EnterActualFare()
 		{
 			InitializeComponent();
             

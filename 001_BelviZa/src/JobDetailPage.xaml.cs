@@ -85,7 +85,7 @@ namespace BelviZa
             var statusCode = _driverJobViewModel.BookingStatusCode;
             if (statusCode == BookingStatus.SB01.StatusCode)
             {
-                await PopupNavigation.Instance.PushAsync(new EnterAcualFare(_driverJobViewModel));
+                await PopupNavigation.Instance.PushAsync(new EnterActualFare(_driverJobViewModel));
             }
             else if (statusCode == BookingStatus.SB03.StatusCode)
             {

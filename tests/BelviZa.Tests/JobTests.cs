@@ -84,7 +84,7 @@ namespace BelviZa.Tests
                 Assert.Contains("button BtnConfirm: [Acknowledge]", OpenJob(s, "New Job", "BK0001"));
                 var output = Until(s, "popup closed", "tap Acknowledge", "type ActualFare 80", "tap btnConfirm");
 
-                Assert.Contains("popup closed: EnterAcualFare", output);
+                Assert.Contains("popup closed: EnterActualFare", output);
                 Assert.Equal("SB02", s.Store.Booking(1).StatusCode);
                 Assert.Equal(80m, s.Store.Booking(1).Fare);
                 Assert.Contains(s.Store.FcmMessages, m => m.Condition == "'android' in topics && 'passenger_2001' in topics" && m.Data["fare"] == "80");
@@ -100,7 +100,7 @@ namespace BelviZa.Tests
                 var output = s.Do("tap Acknowledge", "type ActualFare 0", "tap btnConfirm", "wait 1000", "show");
 
                 Assert.DoesNotContain("popup closed", output);
-                Assert.Contains("screen: EnterAcualFare", output);
+                Assert.Contains("screen: EnterActualFare", output);
                 Assert.Equal("SB01", s.Store.Booking(1).StatusCode);
                 Assert.Empty(s.Store.FcmMessages);
             }
