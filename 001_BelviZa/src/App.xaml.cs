@@ -57,10 +57,10 @@ namespace BelviZa
                 CrossFirebasePushNotification.Current.Subscribe(Device.RuntimePlatform.ToLower());
                 if (Current.Properties.ContainsKey("subscriber_id") && !string.IsNullOrEmpty(Current.Properties["subscriber_id"].ToString()))
                 {
-                    var ss = CrossFirebasePushNotification.Current.SubscribedTopics.Where(s => s.StartsWith("driver_"));
+                    var driverTopics = CrossFirebasePushNotification.Current.SubscribedTopics.Where(s => s.StartsWith("driver_"));
                     // Topics of a driver who signed in before are dropped, so only the stored id's
                     // driver gets notifications on this device.
-                    CrossFirebasePushNotification.Current.Unsubscribe(ss.ToArray());
+                    CrossFirebasePushNotification.Current.Unsubscribe(driverTopics.ToArray());
                     // The driver topic joins the prefix and the stored id, so subscriber_id 42
                     // gives "driver_42".
                     CrossFirebasePushNotification.Current.Subscribe("driver_" + Current.Properties["subscriber_id"]);
