@@ -44,7 +44,7 @@ namespace BelviZa {
             }
         }
         #endregion
-        private string slectedCarType = "";
+        private string selectedCarType = "";
 
         #region "constructors" 
         public AddJobPage() {
@@ -119,8 +119,7 @@ namespace BelviZa {
         public async Task<GoogleResult> GetPlacemark(Position position) {
             try {
                 var result = await googleMapsApiService?.GetAddresses(position.Latitude, position.Longitude);
-                var googleAddress = result?.Results?.FirstOrDefault();
-                return googleAddress;
+                return result?.Results?.FirstOrDefault();
             } catch (Exception) { }
             return null;
         }
@@ -230,7 +229,7 @@ namespace BelviZa {
             if (SearchPassenger.Text.Length >= 3) {
                 lstPassengers.ItemsSource = null;
                 PassengerSearchViewModel pUser = new PassengerSearchViewModel {
-                    SearchString = SearchPassenger.Text.ToString().Trim()
+                    SearchString = SearchPassenger.Text.Trim()
                 };
                 // If the call returns null, or the text has changed since, the list stays as it is,
                 // with no message shown.
@@ -251,11 +250,11 @@ namespace BelviZa {
         private void LstPassengers_ItemSelected(object sender, SelectedItemChangedEventArgs e) {
             // SelectedItem is null when the selection is cleared. That event is ignored.
             if (e.SelectedItem != null) {
-                var passengerselected = e.SelectedItem as PassengerSearchViewModel;
+                var selectedPassenger = e.SelectedItem as PassengerSearchViewModel;
                 this.lstPassengers.IsVisible = false;
-                PassengerName.Text = passengerselected.PassengerName;
-                PassengerPhone.Text = passengerselected.PhoneNo;
-                driverBookingViewModel.PassengerId = passengerselected.PassengerID;
+                PassengerName.Text = selectedPassenger.PassengerName;
+                PassengerPhone.Text = selectedPassenger.PhoneNo;
+                driverBookingViewModel.PassengerId = selectedPassenger.PassengerID;
             }
         }
         private async void BtnBookingConfirm_Clicked(object sender, EventArgs e) {
@@ -319,7 +318,7 @@ namespace BelviZa {
 
             // The confirmation is awaited before the loading dialog opens, so the user sees the
             // chosen car type before the request is sent.
-            await DisplayAlert("Car Selected", "You select " + slectedCarType + " for this booking.", "Thanks!");
+            await DisplayAlert("Car Selected", "You select " + selectedCarType + " for this booking.", "Thanks!");
             UserDialogs.Instance.ShowLoading("Wait a moment...creating new booking");
 
             // The view model is replaced by the server's reply. Null means the booking was not
@@ -349,7 +348,7 @@ namespace BelviZa {
                 // without the entries whose code is ct001, so keep this in step with
                 // GetPredefinedInfo.
                 driverBookingViewModel.CarTypeID = bookingPreDefinedInfo.CarTypeList.Where(c => !c.Code.Equals("ct001", StringComparison.OrdinalIgnoreCase)).ElementAt(CarTypePicker.SelectedIndex).CarTypeId;
-                slectedCarType = CarTypePicker.SelectedItem.ToString();
+                selectedCarType = CarTypePicker.SelectedItem.ToString();
             }else
                 CarTypePicker.SelectedIndex = -1; //Choose the nil value
         }
