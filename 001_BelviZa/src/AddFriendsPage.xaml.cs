@@ -39,7 +39,7 @@ namespace BelviZa
                 // Clears the old rows while the new search is awaited.
                 lstFriends.ItemsSource = null;
                 
-               SearchData.SearchString = SearchFriend.Text.ToString().Trim();
+               SearchData.SearchString = SearchFriend.Text.Trim();
                 SearchData.StartNumber = 1; //page no
                 SearchData.OffSetNumber = 10; //recordperpage
 
@@ -70,11 +70,11 @@ namespace BelviZa
 
             // Only ticks in the current result list are saved. The checkboxes write Selected back
             // to these items through the TwoWay binding, and every search replaces this list.
-            foreach (var S in suggestion ?? new List<DriverSearchViewModel>())
+            foreach (var driver in suggestion ?? new List<DriverSearchViewModel>())
             {
-                if (S.Selected)
+                if (driver.Selected)
                 {
-                    SelectedDriverID.Add(S.DriverID);
+                    SelectedDriverID.Add(driver.DriverID);
                 }
             }
 

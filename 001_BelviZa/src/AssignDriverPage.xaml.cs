@@ -46,24 +46,24 @@ namespace BelviZa
                 lstFriends.IsRefreshing = false;
             });
         }
-        List<DriverSearchViewModel> GetFriendsDriverData = new List<DriverSearchViewModel>();
+        List<DriverSearchViewModel> friendsDriverData = new List<DriverSearchViewModel>();
         /// <summary>
         /// Loads every matching friend for the booking with an empty search string and replaces the
         /// list the tick and send handlers read; a failed load keeps the list they read before.
         /// </summary>
         async void GetFriendsDataAsync()
         {
-            BookingInvitationFriendSearchViewModel d = new BookingInvitationFriendSearchViewModel()
+            BookingInvitationFriendSearchViewModel friendSearch = new BookingInvitationFriendSearchViewModel()
             {
                 SearchString = "",
                 BookingID = _driverJobViewModel.BookingId,
             };
 
-            GetFriendsDriverData = await driverHelper.GetAssignFriendsDataAsync(d) ?? GetFriendsDriverData;
-            if (GetFriendsDriverData != null && GetFriendsDriverData.Count > 0)
+            friendsDriverData = await driverHelper.GetAssignFriendsDataAsync(friendSearch) ?? friendsDriverData;
+            if (friendsDriverData != null && friendsDriverData.Count > 0)
             {
                 lstFriends.ItemsSource = null;
-                lstFriends.ItemsSource = GetFriendsDriverData;
+                lstFriends.ItemsSource = friendsDriverData;
             }
             else
             {
@@ -80,11 +80,11 @@ namespace BelviZa
             // Friends are ticked through the two-way Selected binding; the set drops repeated
             // FriendIDs.
             HashSet<int> SelectedFriendID = new HashSet<int>();
-            foreach (DriverSearchViewModel Obj in GetFriendsDriverData)
+            foreach (DriverSearchViewModel friend in friendsDriverData)
             {
-                if (Obj.Selected == true)
+                if (friend.Selected == true)
                 {
-                    SelectedFriendID.Add(Obj.FriendID);
+                    SelectedFriendID.Add(friend.FriendID);
                 }
             }
             if (SelectedFriendID.Count > 0)
@@ -93,7 +93,7 @@ namespace BelviZa
                 // on it.
                 await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync();
                 // False marks a hand-picked selection.
-                await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new IntroducerCommission(_driverJobViewModel, SelectedFriendID, GetFriendsDriverData, false));
+                await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new IntroducerCommission(_driverJobViewModel, SelectedFriendID, friendsDriverData, false));
             }
             else
             {
@@ -108,9 +108,9 @@ namespace BelviZa
         void ChkFriendSelect_IsCheckedChanged(object sender, UXDivers.Grial.IsCheckedChangedEventArgs e)
         {
             int count = 0;
-            foreach (DriverSearchViewModel Obj in GetFriendsDriverData)
+            foreach (DriverSearchViewModel friend in friendsDriverData)
             {
-                if (Obj.Selected == true)
+                if (friend.Selected == true)
                 {
                     count++;
                 }
@@ -142,15 +142,15 @@ namespace BelviZa
                 // Send to All is hidden while a search is active, so this takes the full loaded
                 // list.
                 HashSet<int> SelectAllFriendID = new HashSet<int>();
-                foreach (DriverSearchViewModel Obj in GetFriendsDriverData)
+                foreach (DriverSearchViewModel friend in friendsDriverData)
                 {
-                    SelectAllFriendID.Add(Obj.FriendID);
+                    SelectAllFriendID.Add(friend.FriendID);
                 }
                 if (SelectAllFriendID.Count > 0)
                 {
                     await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync();
                     // True marks send-to-all.
-                    await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new IntroducerCommission(_driverJobViewModel, SelectAllFriendID, GetFriendsDriverData, true));
+                    await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new IntroducerCommission(_driverJobViewModel, SelectAllFriendID, friendsDriverData, true));
                 }
                 else
                 {
@@ -167,14 +167,14 @@ namespace BelviZa
                 lstFriends.ItemsSource = null;
                 SearchData = new BookingInvitationFriendSearchViewModel();
                 {
-                    SearchData.SearchString = SearchFriend.Text.ToString().Trim();
+                    SearchData.SearchString = SearchFriend.Text.Trim();
                     // Unlike the full load, the search also passes the current driver's ID.
                     SearchData.CurrentDriverID = _driverProfileViewModelData.DriverId;
                     SearchData.BookingID = _driverJobViewModel.BookingId;
                 };
 
-                GetFriendsDriverData = await driverHelper.GetBookingInvitationFriendSearchDataAsync(SearchData) ?? new List<DriverSearchViewModel>();
-                lstFriends.ItemsSource = GetFriendsDriverData;
+                friendsDriverData = await driverHelper.GetBookingInvitationFriendSearchDataAsync(SearchData) ?? new List<DriverSearchViewModel>();
+                lstFriends.ItemsSource = friendsDriverData;
                 lstFriends.IsVisible = true;
                 // Hidden so send-to-all never targets just the search results.
                 BtnSendToAll.IsVisible = false;

@@ -18,7 +18,7 @@ namespace BelviZa
         /// Holds whichever list is on screen, either the full friend list or the latest search
         /// results. Both remove handlers and the checkbox count read from this list.
         /// </summary>
-        List<DriverSearchViewModel> GetFriendsDriverData = new List<DriverSearchViewModel>();
+        List<DriverSearchViewModel> friendsDriverData = new List<DriverSearchViewModel>();
         SearchFriendParameterModel SearchData;
 
         public FriendsPage()
@@ -38,16 +38,16 @@ namespace BelviZa
         }
         private async void GetFriendsDataAsync()
         {
-            GetFriendsDriverData = await driverHelper.GetFriendsDataAsync() ?? GetFriendsDriverData;
+            friendsDriverData = await driverHelper.GetFriendsDataAsync() ?? friendsDriverData;
             // When no data comes back, the list read before is kept, and the count label and the
             // list show it again.
-            if(GetFriendsDriverData!=null)
+            if(friendsDriverData!=null)
             {
-                lblTotalFriends.Text = GetFriendsDriverData.Count.ToString();
+                lblTotalFriends.Text = friendsDriverData.Count.ToString();
                 // Setting the source to null first makes the ListView rebuild its rows from the
                 // newly loaded list.
                 lstFriends.ItemsSource = null;
-                lstFriends.ItemsSource = GetFriendsDriverData;
+                lstFriends.ItemsSource = friendsDriverData;
                
                }
           
@@ -69,11 +69,11 @@ namespace BelviZa
             {
                 UserDialogs.Instance.ShowLoading("Just a moment...removing selected friend(s)...");
                 List<int> SelectedFriendID = new List<int>();
-                foreach (DriverSearchViewModel FriendList in GetFriendsDriverData ?? new List<DriverSearchViewModel>())
+                foreach (DriverSearchViewModel friend in friendsDriverData ?? new List<DriverSearchViewModel>())
                 {
-                    if (FriendList.Selected)
+                    if (friend.Selected)
                     {
-                        SelectedFriendID.Add(FriendList.FriendID);
+                        SelectedFriendID.Add(friend.FriendID);
                     }
                 }
                 // The loading overlay is hidden before any alert so the alert can be seen.
@@ -117,9 +117,9 @@ namespace BelviZa
         private void ChkFriendSelect_IsCheckedChanged(object sender, UXDivers.Grial.IsCheckedChangedEventArgs e)
         {
             int i = 0;
-            foreach (DriverSearchViewModel FriendList in GetFriendsDriverData ?? new List<DriverSearchViewModel>())
+            foreach (DriverSearchViewModel friend in friendsDriverData ?? new List<DriverSearchViewModel>())
             {
-                if (FriendList.Selected)
+                if (friend.Selected)
                 {
                     i++;
                 }
@@ -157,10 +157,10 @@ namespace BelviZa
                 lstFriends.ItemsSource = null;
                 SearchData = new SearchFriendParameterModel
                 {
-                    SearchString = SearchFriend.Text.ToString().Trim()
+                    SearchString = SearchFriend.Text.Trim()
                 };
-                GetFriendsDriverData = await driverHelper.GetSearchDriverFriendDataAsync(SearchData);
-                lstFriends.ItemsSource = GetFriendsDriverData;
+                friendsDriverData = await driverHelper.GetSearchDriverFriendDataAsync(SearchData);
+                lstFriends.ItemsSource = friendsDriverData;
                 lstFriends.IsVisible = true;
                 // Remove All is hidden while search results are shown.
                 BtnRemoveAll.IsVisible = false;
@@ -187,9 +187,9 @@ namespace BelviZa
                 // Every item in the current list is collected whether it is checked or not. The
                 // button is hidden while search results are shown, so this normally runs on the
                 // full list.
-                foreach (DriverSearchViewModel FriendList in GetFriendsDriverData ?? new List<DriverSearchViewModel>())
+                foreach (DriverSearchViewModel friend in friendsDriverData ?? new List<DriverSearchViewModel>())
                 {
-                    SelectedFriendID.Add(FriendList.FriendID);                
+                    SelectedFriendID.Add(friend.FriendID);                
                 }
                 if (SelectedFriendID.Count == 0)
                 {

@@ -16,27 +16,27 @@ namespace BelviZa
     {
         #region Private field
         private DriverHelper driverHelper;
-        private List<DriverSearchViewModel> _GetFriendsDriverData = new List<DriverSearchViewModel>();
+        private List<DriverSearchViewModel> _friendsDriverData = new List<DriverSearchViewModel>();
         private DriverJobViewModel _driverJobViewModel;
         private BookingInviteViewModel bookingInviteViewModel;
         private IFirebaseCloudMessagingApiService fcmApiService;
         private HashSet<int> _selectedFriend;
-        private Boolean _SelectedOrAllFrndz;
+        private Boolean _sendToAll;
 
         #endregion
         /// <summary>
-        /// selectedFriendID goes to the invitation API, while bGetFriendsDriverData decides who
-        /// gets a push. When SelectedOrAllFrndz is true every entry in that list is notified;
+        /// selectedFriendID goes to the invitation API, while friendsDriverData decides who
+        /// gets a push. When sendToAll is true every entry in that list is notified;
         /// otherwise only entries with Selected set.
         /// </summary>
-        public IntroducerCommission(DriverJobViewModel driverJobViewModel, HashSet<int> selectedFriendID, List<DriverSearchViewModel> bGetFriendsDriverData, Boolean SelectedOrAllFrndz)
+        public IntroducerCommission(DriverJobViewModel driverJobViewModel, HashSet<int> selectedFriendID, List<DriverSearchViewModel> friendsDriverData, Boolean sendToAll)
         {
             //call child intilization first
             InitializeComponent();
             _driverJobViewModel = driverJobViewModel;
             _selectedFriend = selectedFriendID;
-            _GetFriendsDriverData = bGetFriendsDriverData;
-            _SelectedOrAllFrndz = SelectedOrAllFrndz;
+            _friendsDriverData = friendsDriverData;
+            _sendToAll = sendToAll;
             driverHelper = new DriverHelper();
             fcmApiService = new FirebaseCloudMessagingApiService();
             // Focus is requested as soon as the entry exists, so the driver can type the
@@ -90,9 +90,9 @@ namespace BelviZa
 
                 // Pushes are awaited one friend at a time, so the loading dialog stays up until
                 // every friend has been handled.
-                foreach (var item in _GetFriendsDriverData)
+                foreach (var item in _friendsDriverData)
                 {
-                    if (_SelectedOrAllFrndz)
+                    if (_sendToAll)
                     {
                         await SendPushToAssignDriver(item, _driverJobViewModel);
                     }
@@ -105,7 +105,7 @@ namespace BelviZa
                     }
                 }
 
-                _SelectedOrAllFrndz = false;
+                _sendToAll = false;
 
                 UserDialogs.Instance.HideLoading();
                 // A null HttpMessage shows an alert with an empty body.
@@ -151,7 +151,7 @@ namespace BelviZa
                 // A null note is replaced by an empty string and written back into the view model.
                 string notes = driverJobViewModel.NoteToDriver ?? (driverJobViewModel.NoteToDriver = string.Empty);
 
-                var pushNotificationAndroidDataPlod = new Dictionary<string, object>
+                var pushNotificationAndroidPayload = new Dictionary<string, object>
                 {
                     ///Send to android
                     {
@@ -177,7 +177,7 @@ namespace BelviZa
                 };
 
                 //For Android Push Notification
-                HttpResponseMessage AndroidResponse = await fcmApiService.SendMessage(pushNotificationAndroidDataPlod);
+                HttpResponseMessage AndroidResponse = await fcmApiService.SendMessage(pushNotificationAndroidPayload);
 
 
                 //Push Notification with notification portion
