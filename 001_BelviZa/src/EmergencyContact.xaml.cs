@@ -12,7 +12,7 @@ namespace BelviZa
     public partial class EmergencyContact : ContentPage
     {
         DriverHelper driverHelper;
-        private List<EmergencyContactViewModel> GetContactData = new List<EmergencyContactViewModel>();
+        private List<EmergencyContactViewModel> contactData = new List<EmergencyContactViewModel>();
         public EmergencyContact()
         {
             InitializeComponent();
@@ -26,11 +26,11 @@ namespace BelviZa
         }
         private async void GetEmergencyContactsDataAsync()
         {
-            GetContactData = await driverHelper.GetEmergencyContacts() ?? new List<EmergencyContactViewModel>();
+            contactData = await driverHelper.GetEmergencyContacts() ?? new List<EmergencyContactViewModel>();
             // Clearing the source first makes the ListView drop its rows and rebuild them from the
             // newly fetched list.
             LstEmergencyContacts.ItemsSource = null;
-            LstEmergencyContacts.ItemsSource = GetContactData;
+            LstEmergencyContacts.ItemsSource = contactData;
         }
         private void BtnCall(object sender, EventArgs e)
         {
@@ -50,7 +50,7 @@ namespace BelviZa
             // The tick boxes are bound TwoWay to Selected, so the count is read from the items
             // rather than from the sender.
             int rowCount = 0;
-            foreach (var item in GetContactData)
+            foreach (var item in contactData)
             {
                 if (item.Selected == true)
                 {
@@ -73,7 +73,7 @@ namespace BelviZa
         {
             int selectedContact = 0;
             int rowCount = 0;
-            foreach (var item in GetContactData)
+            foreach (var item in contactData)
             {
                 if (item.Selected == true)
                 {

@@ -11,31 +11,31 @@ namespace BelviZa
     public partial class MyPassengerPage : ContentPage
     {
         DriverHelper driverHelper;
-        List<MyPassengerViewModel> GetMyPassengerData = new List<MyPassengerViewModel>();
+        List<MyPassengerViewModel> myPassengerData = new List<MyPassengerViewModel>();
         public MyPassengerPage()
         {
             InitializeComponent();
             driverHelper = new DriverHelper();
             PassengerCount.Text = "";
-            GetPassenegrDataAsync();
+            GetPassengerDataAsync();
             MyPassengerList.RefreshCommand = new Command(() =>
             {
-                GetPassenegrDataAsync();
+                GetPassengerDataAsync();
                 MyPassengerList.IsRefreshing = false;
             });
         }
 
-        private async void GetPassenegrDataAsync()
+        private async void GetPassengerDataAsync()
         {
-            GetMyPassengerData = await driverHelper.GetMyAllPassengerDataAsync();
+            myPassengerData = await driverHelper.GetMyAllPassengerDataAsync();
             // A null result leaves the count and the list showing the previous data.
-            if (GetMyPassengerData != null)
+            if (myPassengerData != null)
             {
-                PassengerCount.Text = GetMyPassengerData.Count.ToString();
+                PassengerCount.Text = myPassengerData.Count.ToString();
                 // Clearing first makes the ListView rebuild its rows even when the same list
                 // instance is assigned again.
                 MyPassengerList.ItemsSource = null;
-                MyPassengerList.ItemsSource = GetMyPassengerData;
+                MyPassengerList.ItemsSource = myPassengerData;
             }
         }
 
@@ -51,8 +51,8 @@ namespace BelviZa
                 // Clearing the selection lets the same passenger be tapped again; it re-raises
                 // ItemSelected with null, which the check above skips.
                 MyPassengerList.SelectedItem = null;
-                var itm = (MyPassengerViewModel)e.SelectedItem;
-                await Navigation.PushModalAsync(new AddJobPage(itm));
+                var passenger = (MyPassengerViewModel)e.SelectedItem;
+                await Navigation.PushModalAsync(new AddJobPage(passenger));
             }
         }
     }

@@ -17,8 +17,8 @@ namespace BelviZa
             var btn = (Button)sender;
             // The XAML binds CommandParameter to the row's BindingContext, so a row bound to any
             // other type makes this cast throw.
-            Helpers.NorlelorRelated.ApiModel.MyPassengerViewModel result = (Helpers.NorlelorRelated.ApiModel.MyPassengerViewModel)btn.CommandParameter;
-            await Application.Current.MainPage.Navigation.PushModalAsync(new AddJobPage(result));
+            Helpers.NorlelorRelated.ApiModel.MyPassengerViewModel passenger = (Helpers.NorlelorRelated.ApiModel.MyPassengerViewModel)btn.CommandParameter;
+            await Application.Current.MainPage.Navigation.PushModalAsync(new AddJobPage(passenger));
         }
     }
 }

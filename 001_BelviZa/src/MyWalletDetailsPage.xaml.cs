@@ -12,7 +12,7 @@ namespace BelviZa
     public partial class MyWalletDetailsPage : ContentPage
     {
         DriverHelper driverHelper;
-        List<DriverWalletTransactionViewModel> GetMyWalletData = new List<DriverWalletTransactionViewModel>();
+        List<DriverWalletTransactionViewModel> myWalletData = new List<DriverWalletTransactionViewModel>();
         DriverWalletInfoViewModel driverWalletInfoViewModel = new DriverWalletInfoViewModel();
         
         public MyWalletDetailsPage()

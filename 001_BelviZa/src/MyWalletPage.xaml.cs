@@ -12,7 +12,7 @@ namespace BelviZa
     {
         DriverHelper driverHelper;
         
-        List<DriverWalletTransactionViewModel> GetMyWalletData = new List<DriverWalletTransactionViewModel>();
+        List<DriverWalletTransactionViewModel> myWalletData = new List<DriverWalletTransactionViewModel>();
         DriverWalletInfoViewModel driverWalletInfoViewModel = new DriverWalletInfoViewModel();
 
         public MyWalletPage()
@@ -46,14 +46,14 @@ namespace BelviZa
 
         private async void GetWalletTrxRecordsDataAsync()
         {
-            GetMyWalletData = await driverHelper.GetTrxRecordsAsync();
+            myWalletData = await driverHelper.GetTrxRecordsAsync();
             ListMyWallet.IsRefreshing = false;
-            if (GetMyWalletData != null)
+            if (myWalletData != null)
             {
                 // Nulling first forces the ListView to rebind even if the helper returns the same
                 // list instance.
                 ListMyWallet.ItemsSource = null;
-                ListMyWallet.ItemsSource = GetMyWalletData;
+                ListMyWallet.ItemsSource = myWalletData;
             }
         }
 
