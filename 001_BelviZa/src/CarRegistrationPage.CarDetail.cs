@@ -12,14 +12,14 @@ namespace BelviZa
         public CarRegistrationPage(string cardetails) : this()
         {
             // cardetails must be JSON text of a CarDetail, not null.
-            var result = Newtonsoft.Json.JsonConvert.DeserializeObject<CarDetail>(cardetails);
+            var carDetail = Newtonsoft.Json.JsonConvert.DeserializeObject<CarDetail>(cardetails);
             // Make and colour are upper-cased to match the picker entries, so both must be
             // non-null in the stored details.
-            PickCarMake.SelectedItem = result.make.ToUpper();
-            CarModel.Text = result.model;
-            CarPlateNumber.Text = result.no_plat;
-            CarColor.SelectedItem = result.color.ToUpper();
-            CarEngineCapacity.Text = result.engine_capacity;
+            PickCarMake.SelectedItem = carDetail.make.ToUpper();
+            CarModel.Text = carDetail.model;
+            CarPlateNumber.Text = carDetail.no_plat;
+            CarColor.SelectedItem = carDetail.color.ToUpper();
+            CarEngineCapacity.Text = carDetail.engine_capacity;
 
         }
 

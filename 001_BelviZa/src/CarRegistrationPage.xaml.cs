@@ -34,11 +34,11 @@ namespace BelviZa
             carRegistrationViewModel = new CarRegistrationViewModel();
         }
 
-        private void AssignFileToModel(MediaFile file, string sPickPhoto)
+        private void AssignFileToModel(MediaFile file, string photoCategory)
         {
             // Category keys are compared in lower case. An unrecognised key falls through to
             // default, so nothing is stored and no label changes.
-            switch (sPickPhoto.ToLower())
+            switch (photoCategory.ToLower())
             {
                 case "car":
                     carRegistrationViewModel.CarPhotoFilePath =

@@ -52,9 +52,9 @@ namespace BelviZa
 		
         }
 
-        private async Task GetCarImage(DriverProfileViewModel bGetDriverData)
+        private async Task GetCarImage(DriverProfileViewModel driverProfile)
 		{
-            var imageByteArray = await driverHelper.GetCars(bGetDriverData.CarsList);
+            var imageByteArray = await driverHelper.GetCars(driverProfile.CarsList);
 
             if (imageByteArray != null)
             {
@@ -162,13 +162,13 @@ namespace BelviZa
 			}
 		}
 
-		private void AssignFileToModel(MediaFile file, string sPickPhoto)
+		private void AssignFileToModel(MediaFile file, string photoCategory)
 		{
 
-			var c = sPickPhoto.ToLower();
+			var category = photoCategory.ToLower();
 
 			// Only the "profile" category is stored; any other category is ignored.
-			switch (c)
+			switch (category)
 			{
                 case "profile":
 					profileImgViewModel.ProfilePhotoFilePath = file.Path.ToString();

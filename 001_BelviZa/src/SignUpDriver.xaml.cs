@@ -33,9 +33,9 @@ namespace BelviZa
         /// beside the matching document. The key is matched case-insensitively. An unknown key
         /// changes nothing and raises no error.
         /// </summary>
-        private void AssignFileToModel(Plugin.Media.Abstractions.MediaFile file, string sPickPhoto)
+        private void AssignFileToModel(Plugin.Media.Abstractions.MediaFile file, string photoCategory)
         {
-            switch (sPickPhoto.ToLower())
+            switch (photoCategory.ToLower())
             {
                 case "ic":
                     registrationViewModel.ICFilePath = file.Path.ToString();
@@ -277,10 +277,10 @@ namespace BelviZa
             }
             else if (selection.ToLower() == "open camera")
             {
-                var pFile = await driverHelper.GetPhotoDataAsync(photoCategory);
-                if (pFile == null)
+                var cameraFile = await driverHelper.GetPhotoDataAsync(photoCategory);
+                if (cameraFile == null)
                     return;
-                AssignFileToModel(pFile, photoCategory);
+                AssignFileToModel(cameraFile, photoCategory);
             }
         }
 
