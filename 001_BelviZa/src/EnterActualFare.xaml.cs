@@ -146,7 +146,7 @@ namespace BelviZa
                 HttpResponseMessage IOsResponse = await fcmApiService.SendMessage(messageIOS);
                 if (!AndroidResponse.IsSuccessStatusCode)
                 {
-                    var deserializeObject = JsonConvert.SerializeObject(AndroidResponse);
+                    var responseJson = JsonConvert.SerializeObject(AndroidResponse);
                 }
             });
         }

@@ -54,13 +54,13 @@ namespace BelviZa
         #endregion  
         
         #region [+++++++++++++++ INIT PAGE WITH DATA +++++++++++++++]
-        public IncomingJobDetailPage(IncomingJobViewModel obj, BookingPreDefinedInfo bookingPreDefinedInfo)
+        public IncomingJobDetailPage(IncomingJobViewModel incomingJob, BookingPreDefinedInfo bookingPreDefinedInfo)
         {
             InitializeComponent();
             driverHelper = new DriverHelper();
             fcmApiService = new FirebaseCloudMessagingApiService();
             trackingService.Init(NorlelorGlobalClass.API_BaseURL, true);
-            incomingJobViewModel = obj;
+            incomingJobViewModel = incomingJob;
             _bookingPreDefinedInfo = bookingPreDefinedInfo;
             BindingContext = incomingJobViewModel;
             InfoVisible(incomingJobViewModel);
@@ -240,14 +240,14 @@ namespace BelviZa
 
             UserDialogs.Instance.HideLoading();
         }
-        private async Task SendPushToPassenger_assignDriverFriend(IncomingJobViewModel i_incomingJobViewModel)
+        private async Task SendPushToPassenger_assignDriverFriend(IncomingJobViewModel incomingJob)
         {
             // Both sends run off the UI thread but are awaited, so the result popup waits until
             // both finish.
             await Task.Run(async () =>
             {
-                var passengerName = i_incomingJobViewModel.PassengerName;
-                var driverName = i_incomingJobViewModel.ActualDriverName;
+                var passengerName = incomingJob.PassengerName;
+                var driverName = incomingJob.ActualDriverName;
 
                 // The message reaches only devices subscribed to both topics. For example,
                 // subscription ID 42 gives "'android' in topics && 'passenger_42' in topics".
@@ -259,13 +259,13 @@ namespace BelviZa
                         {
                             { "title", "A Driver is assigned!" },
                             { "message", driverName+" is assigned for you. Thank you" },
-                            { "booking_id", i_incomingJobViewModel.BookingReferenceNo },
+                            { "booking_id", incomingJob.BookingReferenceNo },
                             { "passenger", $"{passengerName}" },
                             { "driver", $"{driverName}" },
                             { "action", "driverassigned" },
                         }
                     },
-                    { "condition", "'android' in topics && 'passenger_" + i_incomingJobViewModel.PassengerSubscriptionID + "' in topics" },
+                    { "condition", "'android' in topics && 'passenger_" + incomingJob.PassengerSubscriptionID + "' in topics" },
                 });
 
                 // iOS devices also get a "notification" block, so the system shows the alert with
@@ -278,7 +278,7 @@ namespace BelviZa
                         {
                             { "title", "A Driver is assigned!" },
                             { "message", driverName+" is assigned for you. Thank you" },
-                            { "booking_id", i_incomingJobViewModel.BookingReferenceNo },
+                            { "booking_id", incomingJob.BookingReferenceNo },
                             { "passenger", $"{passengerName}" },
                             { "driver", $"{driverName}" },
                             { "action", "driverassigned" },
@@ -292,13 +292,13 @@ namespace BelviZa
                             { "sound", "default" }
                         }
                     },
-                    { "condition", "'ios' in topics && 'passenger_" + i_incomingJobViewModel.PassengerSubscriptionID + "' in topics" },
+                    { "condition", "'ios' in topics && 'passenger_" + incomingJob.PassengerSubscriptionID + "' in topics" },
                 });
 
                 // Only the Android response is checked; the iOS result is not read.
                 if (!AndroidResponse.IsSuccessStatusCode)
                 {
-                    var resul = JsonConvert.SerializeObject(AndroidResponse);
+                    var responseJson = JsonConvert.SerializeObject(AndroidResponse);
                     return;
                 }
             });
