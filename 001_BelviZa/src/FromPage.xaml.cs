@@ -70,7 +70,7 @@ namespace BelviZa
                 // The source is cleared before the await and set again afterwards, so the list
                 // picks up either a replaced Results collection or one cleared in place.
                 LstPickup.ItemsSource = null;
-                string input = FromEntry.Text.ToString().Trim();
+                string input = FromEntry.Text.Trim();
                 await GetResults(input);
                 LstPickup.ItemsSource = Results;
                 LstPickup.IsVisible = true;
@@ -85,10 +85,10 @@ namespace BelviZa
                 {
                     currentLocation = await Geolocation.GetLastKnownLocationAsync();
                 }
-                // An empty placemark list makes curentPlace null, and the CountryCode access then
+                // An empty placemark list makes currentPlace null, and the CountryCode access then
                 // throws into the catch, which shows the location alert.
-                var curentPlace = (await Geocoding.GetPlacemarksAsync(currentLocation)).FirstOrDefault();
-                var allPlaces = await googleApiService.GetPlaces(inputText, curentPlace.CountryCode.ToLower());
+                var currentPlace = (await Geocoding.GetPlacemarksAsync(currentLocation)).FirstOrDefault();
+                var allPlaces = await googleApiService.GetPlaces(inputText, currentPlace.CountryCode.ToLower());
                 // An answer for text that has changed since is dropped; the newer search fills the list.
                 if (inputText != FromEntry.Text?.Trim()) return;
                 var places = allPlaces.AutoCompletePlaces;

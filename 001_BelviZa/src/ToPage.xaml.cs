@@ -65,7 +65,7 @@ namespace BelviZa
             if (ToEntry.Text.Length >= 3)
             {
                 LstDestination.ItemsSource = null;
-                var input = ToEntry.Text.ToString().Trim();
+                var input = ToEntry.Text.Trim();
                 await GetResults(input);
                 // ItemsSource is nulled before the lookup and set again afterwards because
                 // GetResults may replace Results with a new collection; reassigning makes the list
