@@ -169,7 +169,7 @@ namespace BelviZa
 
                 map.Polylines.Add(line);
 
-                var pinfirst = new Pin
+                var firstPin = new Pin
                 {
                     Type = PinType.Place,
                     Position = new Position(line.Positions.First().Latitude, line.Positions.First().Longitude),
@@ -179,9 +179,9 @@ namespace BelviZa
                     Icon = BitmapDescriptorFactory.FromBundle("ic_car.png"),
                 };
 
-                map.Pins.Add(pinfirst);
+                map.Pins.Add(firstPin);
 
-                var pinlast = new Pin
+                var lastPin = new Pin
                 {
                     Type = PinType.Place,
                     Position = new Position(line.Positions.Last().Latitude, line.Positions.Last().Longitude),
@@ -190,16 +190,16 @@ namespace BelviZa
                     Tag = string.Empty,
                 };
 
-                map.Pins.Add(pinlast);
+                map.Pins.Add(lastPin);
 
 
-                var xfirst = pinfirst.Position.Latitude;
-                var yfirst = pinfirst.Position.Longitude;
-                var xLast = pinlast.Position.Latitude;
-                var yLast = pinlast.Position.Longitude;
+                var firstLatitude = firstPin.Position.Latitude;
+                var firstLongitude = firstPin.Position.Longitude;
+                var lastLatitude = lastPin.Position.Latitude;
+                var lastLongitude = lastPin.Position.Longitude;
                 // Straight-line distance between the route ends, in miles. It is used as the zoom
                 // radius, so the view spans about twice that; identical ends give radius 0.
-                var distance = Location.CalculateDistance(xfirst, yfirst, xLast, yLast, DistanceUnits.Miles);
+                var distance = Location.CalculateDistance(firstLatitude, firstLongitude, lastLatitude, lastLongitude, DistanceUnits.Miles);
 
                 var centerPosition = GetMiddlePosition(line.Positions);
                 map.MoveToRegion(MapSpan.FromCenterAndRadius(centerPosition, Distance.FromMiles(distance)), true);
