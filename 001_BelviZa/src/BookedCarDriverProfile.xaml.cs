@@ -9,12 +9,12 @@ namespace BelviZa
     public partial class BookedCarDriverProfile : ContentPage
     {
         BookedCarInfoViewModel _bookedCarInfoViewModel = new BookedCarInfoViewModel();
-        public BookedCarDriverProfile(BookedCarInfoViewModel getActualDriverData)
+        public BookedCarDriverProfile(BookedCarInfoViewModel actualDriver)
         {
             InitializeComponent();
             // The passed model replaces the field's default instance; CarImageTapped later reads
             // CarPhotoFile from it.
-            _bookedCarInfoViewModel = getActualDriverData;
+            _bookedCarInfoViewModel = actualDriver;
         }
 
         async void btnGoBack(object sender, System.EventArgs e)

@@ -39,20 +39,20 @@ namespace BelviZa
 
         private async void GetAllJobsDataAsync()
         {
-            var content = await driverHelper.GetDriverAllJobs();
+            var allJobs = await driverHelper.GetDriverAllJobs();
             ListJobHistory.IsRefreshing = false;
 
             // A null result leaves the current list shown unchanged.
-            if (content != null)
+            if (allJobs != null)
             {
                 ListJobHistory.ItemsSource = null;
 
                 // Keeps only the SB08 and SB09 statuses, matched ignoring case.
-                var sortedList = content.Where(e =>
+                var finishedJobs = allJobs.Where(e =>
                                     e.BookingStatusCode.Equals(BookingStatus.SB08.StatusCode, StringComparison.OrdinalIgnoreCase) || 
                                     e.BookingStatusCode.Equals(BookingStatus.SB09.StatusCode, StringComparison.OrdinalIgnoreCase)).ToList();
 
-                ListJobHistory.ItemsSource = sortedList;
+                ListJobHistory.ItemsSource = finishedJobs;
             }
         }
 

@@ -61,14 +61,14 @@ namespace BelviZa
             }
             // Whitespace-only input passes the checks above and is sent as an empty string after
             // Trim.
-            var _login = new LoginViewModel
+            var login = new LoginViewModel
             {
                 Email = DriverEmail.Text.Trim(),
                 Password = DriverPass.Text.Trim()
             };
             // The button is reset after both success and failure, because PushModalAsync returns
             // once the tabs page is shown.
-            if (await driverHelper.DriverVerificationAsync(_login))
+            if (await driverHelper.DriverVerificationAsync(login))
             {
                 await Navigation.PushModalAsync(new TabControlCustomSamplePage());
                 actInd.IsRunning = false;

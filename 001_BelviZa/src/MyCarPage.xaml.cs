@@ -42,13 +42,13 @@ namespace BelviZa
         }
         private async void GetCarDataAsync()
         {
-            var data = await driverHelper.GetDriverProfile();
+            var driverProfile = await driverHelper.GetDriverProfile();
             // Cleared first so a null profile empties the list rather than keeping old cars.
             lstcars.ItemsSource = null;
-            if (data != null)
+            if (driverProfile != null)
             {
-                driverProfileViewModelData = data;
-                lstcars.ItemsSource = data.CarsList;
+                driverProfileViewModelData = driverProfile;
+                lstcars.ItemsSource = driverProfile.CarsList;
             }
 
           
@@ -72,8 +72,8 @@ namespace BelviZa
                 // the limit warning.
                 if (driverDetail.CarsList != null && driverDetail.CarsList.Count < 3)
                 {
-                    var getStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
-                    if (getStatus !=
+                    var cameraStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
+                    if (cameraStatus !=
                         PermissionStatus.Granted)
                     {
                         // The explanation shows only when the platform asks for one, and always
@@ -91,16 +91,16 @@ namespace BelviZa
                                 {Permission.Camera});
                         // The user's answer replaces the checked status, so the Granted test below
                         // sees the outcome of this request.
-                        getStatus = results[
+                        cameraStatus = results[
                             Permission.Camera];
                     }
 
 
-                    if (getStatus == PermissionStatus.Granted)
+                    if (cameraStatus == PermissionStatus.Granted)
                     {
                         await Navigation.PushModalAsync(new CarRegistrationPage());
                     }
-                    else if (getStatus != PermissionStatus.Unknown)
+                    else if (cameraStatus != PermissionStatus.Unknown)
                     {
                         // Unknown falls through silently; only a definite non-granted answer shows
                         // this alert.

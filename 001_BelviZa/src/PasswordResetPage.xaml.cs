@@ -28,25 +28,25 @@ namespace BelviZa
 
         private async void BtnSubmit_Clicked(object sender, EventArgs e)
         {
-            var ObjPassWordReset = (ResetPasswordViewModel)BindingContext;
+            var passwordReset = (ResetPasswordViewModel)BindingContext;
             // The button stays disabled while a request is in flight, so repeated taps cannot send
             // a second reset; every early return below re-enables it first.
             btnSubmit.IsEnabled = false;
-            if (string.IsNullOrEmpty(ObjPassWordReset.UserEmail))
+            if (string.IsNullOrEmpty(passwordReset.UserEmail))
             {
                 btnSubmit.IsEnabled = true;
                 await DisplayAlert("Error", "Please Enter Email ID.", "OK");
                 Email.Focus();
                 return;
             }
-            if (string.IsNullOrEmpty(ObjPassWordReset.NewPassword))
+            if (string.IsNullOrEmpty(passwordReset.NewPassword))
             {
                 btnSubmit.IsEnabled = true;
                 await DisplayAlert("Error", "Please Enter New Password.", "OK");
                 NewPassword.Focus();
                 return;
             }
-            if (string.IsNullOrEmpty(ObjPassWordReset.ReEnterNewPassword))
+            if (string.IsNullOrEmpty(passwordReset.ReEnterNewPassword))
             {
                 btnSubmit.IsEnabled = true;
                 await DisplayAlert("Error", "Please Enter Reconfirm Password.", "OK");
@@ -56,14 +56,14 @@ namespace BelviZa
 
             // This is an exact, case-sensitive comparison, done before the code check, so a
             // mismatch is reported and focuses NewPassword even when the code is blank.
-            if (ObjPassWordReset.NewPassword != ObjPassWordReset.ReEnterNewPassword)
+            if (passwordReset.NewPassword != passwordReset.ReEnterNewPassword)
             {
                 btnSubmit.IsEnabled = true;
                 await DisplayAlert("Password Mismatch!", "New password & reconfirm did not match! Please try again", "Thanks");
                 NewPassword.Focus();
                 return;
             }
-            if (string.IsNullOrEmpty(ObjPassWordReset.TemporaryAccessCode))
+            if (string.IsNullOrEmpty(passwordReset.TemporaryAccessCode))
             {
                 btnSubmit.IsEnabled = true;
                 await DisplayAlert("Error", "Please Enter reset code which was sent to your email.", "OK");
@@ -71,7 +71,7 @@ namespace BelviZa
                 return;
             }
             UserDialogs.Instance.ShowLoading("Just a moment...");
-            GenericHttpStatusViewModel resetRequest = await driverHelper.SendDataForPasswordReset(ObjPassWordReset);
+            GenericHttpStatusViewModel resetRequest = await driverHelper.SendDataForPasswordReset(passwordReset);
             if (resetRequest !=null)
             {
                 // Only the exact text "Success" counts as a completed reset.

@@ -19,7 +19,7 @@ namespace BelviZa
     public partial class TabControlCustomSamplePage : ContentPage
     {
         private readonly DriverHelper driverHelper;
-        private ObservableCollection<DriverJobViewModel> bjn;
+        private ObservableCollection<DriverJobViewModel> jobDataList;
         private BookingPreDefinedInfo bookingPreDefinedInfo;
         private DriverProfileViewModel driverProfileViewModelData;
         private Task profileLoaded;
@@ -28,14 +28,14 @@ namespace BelviZa
 
         public ObservableCollection<DriverJobViewModel> GetjobDataList
         {
-            get { return bjn; }
+            get { return jobDataList; }
             set
             {
                 // The setter only raises PropertyChanged when the reference changes. Reassigning
                 // the same collection instance notifies nothing.
-                if (Equals(bjn, value))
+                if (Equals(jobDataList, value))
                     return;
-                bjn = value;
+                jobDataList = value;
                 OnPropertyChanged();
             }
         }
@@ -374,9 +374,9 @@ namespace BelviZa
             if (driverJobViewModelList != null)
             {
                 // distinct jobs on this property  Booking Id
-                var distinctIds = driverJobViewModelList.GroupBy(u => u.BookingId).Select(u => u.First()).ToList();
+                var distinctJobs = driverJobViewModelList.GroupBy(u => u.BookingId).Select(u => u.First()).ToList();
 
-                ListIncomingJobs.ItemsSource = distinctIds.Where(p => p.BookingStatusCode == BookingStatus.SB03.StatusCode).ToList();
+                ListIncomingJobs.ItemsSource = distinctJobs.Where(p => p.BookingStatusCode == BookingStatus.SB03.StatusCode).ToList();
             }
         }
 
