@@ -50,13 +50,11 @@ namespace BelviZa
         private async Task LoadLocation()
         {
             // A five-second timeout bounds the wait for a Best-accuracy fix.
-            var location = await Geolocation.GetLocationAsync(new GeolocationRequest
+            currentLocation = await Geolocation.GetLocationAsync(new GeolocationRequest
             {
                 DesiredAccuracy = GeolocationAccuracy.Best,
                 Timeout = TimeSpan.FromSeconds(5)
             });
-
-            currentLocation = location;
         }
 
         /// <summary>

@@ -53,8 +53,7 @@ namespace BelviZa
         private async Task LoadLocation()
         {
             var request = new GeolocationRequest(GeolocationAccuracy.High, TimeSpan.FromSeconds(5));
-            var location = await Geolocation.GetLocationAsync(request);
-            currentLocation = location;
+            currentLocation = await Geolocation.GetLocationAsync(request);
         }
         #endregion
 
