@@ -129,7 +129,7 @@ namespace BelviZa
         /// notification block to the 'ios' topic. Each condition also needs
         /// 'driver_&lt;FriendSubscriptionId&gt;', e.g. 'driver_42' for id 42.
         /// </summary>
-        private async Task SendPushToAssignDriver(DriverSearchViewModel friendsData, DriverJobViewModel driverJobViewModel)
+        private async Task SendPushToAssignDriver(DriverSearchViewModel friend, DriverJobViewModel driverJobViewModel)
         {
             // Runs on a worker thread, so nothing inside may touch the UI.
             await Task.Run(async () =>
@@ -172,7 +172,7 @@ namespace BelviZa
                     },
                     {
                         "condition",
-                        $"'android' in topics && 'driver_{friendsData.FriendSubscriptionId}' in topics"
+                        $"'android' in topics && 'driver_{friend.FriendSubscriptionId}' in topics"
                     }
                 };
 
@@ -209,7 +209,7 @@ namespace BelviZa
                     },
                     {
                         "condition",
-                        $"'ios' in topics && 'driver_{friendsData.FriendSubscriptionId}' in topics"
+                        $"'ios' in topics && 'driver_{friend.FriendSubscriptionId}' in topics"
                     }
                 });
                 if (!AndroidResponse.IsSuccessStatusCode)

@@ -39,12 +39,12 @@ namespace BelviZa
         async void BtnLinkSharePassenger_Clicked(object sender, EventArgs e)
         {
             BtnLinkSharePassenger.IsEnabled = false;
-            var getPassengerInvitation = await new DriverHelper().InvitePassenger();
-            if (getPassengerInvitation != null)
+            var passengerInvitation = await new DriverHelper().InvitePassenger();
+            if (passengerInvitation != null)
             {
                 await Share.RequestAsync(new ShareTextRequest
                 {
-                    Text = $"Referral code: {getPassengerInvitation.ReferenceNo}{"\n"}",
+                    Text = $"Referral code: {passengerInvitation.ReferenceNo}{"\n"}",
                     Uri = $"NORLELOR Passenger App Download Link: {AppSettingsManager.Settings["PassengerLink"]}"
                 });
             }

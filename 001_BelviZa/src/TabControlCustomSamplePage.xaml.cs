@@ -191,10 +191,10 @@ namespace BelviZa
         private async void BtnAdContact(object sender, EventArgs e)
         {
             BtnAdNumber.IsEnabled = false;
-            var getAllContacts = await driverHelper.GetEmergencyContacts();
+            var allContacts = await driverHelper.GetEmergencyContacts();
             // The limit of three contacts is enforced here on the client, using the count the
             // server returns. It matches the "Maximum 3 contacts" label.
-            if (getAllContacts.Count < 3)
+            if (allContacts.Count < 3)
                 await Navigation.PushModalAsync(new EmergencyContactAdd());
             else
                 await DisplayAlert("WARNING!", "You have reached the maximum emergency contact limit!", "Thanks!");
@@ -398,15 +398,15 @@ namespace BelviZa
         private async void BtnLinkSharePassenger_Clicked(object sender, EventArgs e)
         {
             BtnLinkSharePassenger.IsEnabled = false;
-            var getPassengerInvitation = await driverHelper.InvitePassenger();
-            if (getPassengerInvitation != null)
+            var passengerInvitation = await driverHelper.InvitePassenger();
+            if (passengerInvitation != null)
             {
                 // The passenger link comes from AppSettingsManager settings, and the referral code
                 // comes from InvitePassenger. If InvitePassenger returns null, nothing is shared
                 // and the button is re-enabled.
                 await Share.RequestAsync(new ShareTextRequest
                 {
-                    Text = $"Referral code: {getPassengerInvitation.ReferenceNo}{"\n"}",
+                    Text = $"Referral code: {passengerInvitation.ReferenceNo}{"\n"}",
                     Uri = $"NORLELOR Passenger App Download Link: {AppSettingsManager.Settings["PassengerLink"]}"
                 });
             }
