@@ -194,10 +194,10 @@ namespace BelviZa
         /// </summary>
         private async Task<string> ImgToBase64Convert(MediaFile file)
         {
-            using Stream strPhoto = file.GetStream();
-            byte[] bytePhoto = new byte[strPhoto.Length];
-            await strPhoto.ReadAsync(bytePhoto, 0, (int)strPhoto.Length);
-            return Convert.ToBase64String(bytePhoto);
+            using Stream photoStream = file.GetStream();
+            byte[] photoBytes = new byte[photoStream.Length];
+            await photoStream.ReadAsync(photoBytes, 0, (int)photoStream.Length);
+            return Convert.ToBase64String(photoBytes);
         }
 
         async Task GetImageAsync(string selection, string photoCategory)

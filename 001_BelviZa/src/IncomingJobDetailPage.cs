@@ -80,12 +80,12 @@ namespace BelviZa
 
         private async void GetDriverAccountActivationStatus()
         {
-            DriverActivationStatusViewModel IsActiveResult = await driverHelper.GetDriverActivationStatus();
-            if (IsActiveResult != null)
+            DriverActivationStatusViewModel driverActivationStatus = await driverHelper.GetDriverActivationStatus();
+            if (driverActivationStatus != null)
             {
                 // The shared flag changes only when a status comes back; a null result leaves
                 // whatever value an earlier screen set.
-                NorlelorGlobalClass.IsDriverActive = IsActiveResult.IsActive;
+                NorlelorGlobalClass.IsDriverActive = driverActivationStatus.IsActive;
             }
         }
 

@@ -41,7 +41,7 @@ namespace BelviZa
         }
 
         public DriverJobViewModel driverJobView = new DriverJobViewModel();
-        private DriverActivationStatusViewModel isDriverAccountActive = new DriverActivationStatusViewModel();
+        private DriverActivationStatusViewModel driverActivationStatus = new DriverActivationStatusViewModel();
 
         public TabControlCustomSamplePage()
         {
@@ -147,11 +147,11 @@ namespace BelviZa
 
         private async void GetDriverAccountActivationStatus()
         {
-            isDriverAccountActive = await driverHelper.GetDriverActivationStatus();
+            driverActivationStatus = await driverHelper.GetDriverActivationStatus();
             // When the status call returns null, IsDriverActive keeps its previous global value.
-            if (isDriverAccountActive != null)
+            if (driverActivationStatus != null)
             {
-                NorlelorGlobalClass.IsDriverActive = isDriverAccountActive.IsActive;
+                NorlelorGlobalClass.IsDriverActive = driverActivationStatus.IsActive;
             }
         }
 
