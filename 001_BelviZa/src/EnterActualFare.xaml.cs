@@ -13,13 +13,13 @@ using Constant = BelviZa.Helpers.NorlelorRelated.Constant;
 
 namespace BelviZa
 {
-	public partial class EnterAcualFare : PopupPage
+	public partial class EnterActualFare : PopupPage
 	{
 		DriverJobViewModel _driverJobViewModel;
 		BookingActionExecutionViewModel bookingActionExecutionViewModel;
 		DriverHelper driverHelper;
 		Services.IFirebaseCloudMessagingApiService fcmApiService;
-		public EnterAcualFare(DriverJobViewModel driverJobViewModel)
+		public EnterActualFare(DriverJobViewModel driverJobViewModel)
 		{
 			InitializeComponent();
 
@@ -27,7 +27,7 @@ namespace BelviZa
             driverHelper = new DriverHelper();
             fcmApiService = new Services.FirebaseCloudMessagingApiService();
 		}
-		public EnterAcualFare()
+		public EnterActualFare()
 		{
 			InitializeComponent();
             
@@ -146,7 +146,7 @@ namespace BelviZa
                 HttpResponseMessage IOsResponse = await fcmApiService.SendMessage(messageIOS);
                 if (!AndroidResponse.IsSuccessStatusCode)
                 {
-                    var deserializeObject = JsonConvert.SerializeObject(AndroidResponse);
+                    var responseJson = JsonConvert.SerializeObject(AndroidResponse);
                 }
             });
         }

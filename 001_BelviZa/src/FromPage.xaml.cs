@@ -50,13 +50,11 @@ namespace BelviZa
         private async Task LoadLocation()
         {
             // A five-second timeout bounds the wait for a Best-accuracy fix.
-            var location = await Geolocation.GetLocationAsync(new GeolocationRequest
+            currentLocation = await Geolocation.GetLocationAsync(new GeolocationRequest
             {
                 DesiredAccuracy = GeolocationAccuracy.Best,
                 Timeout = TimeSpan.FromSeconds(5)
             });
-
-            currentLocation = location;
         }
 
         /// <summary>
@@ -70,7 +68,7 @@ namespace BelviZa
                 // The source is cleared before the await and set again afterwards, so the list
                 // picks up either a replaced Results collection or one cleared in place.
                 LstPickup.ItemsSource = null;
-                string input = FromEntry.Text.ToString().Trim();
+                string input = FromEntry.Text.Trim();
                 await GetResults(input);
                 LstPickup.ItemsSource = Results;
                 LstPickup.IsVisible = true;
@@ -85,10 +83,10 @@ namespace BelviZa
                 {
                     currentLocation = await Geolocation.GetLastKnownLocationAsync();
                 }
-                // An empty placemark list makes curentPlace null, and the CountryCode access then
+                // An empty placemark list makes currentPlace null, and the CountryCode access then
                 // throws into the catch, which shows the location alert.
-                var curentPlace = (await Geocoding.GetPlacemarksAsync(currentLocation)).FirstOrDefault();
-                var allPlaces = await googleApiService.GetPlaces(inputText, curentPlace.CountryCode.ToLower());
+                var currentPlace = (await Geocoding.GetPlacemarksAsync(currentLocation)).FirstOrDefault();
+                var allPlaces = await googleApiService.GetPlaces(inputText, currentPlace.CountryCode.ToLower());
                 // An answer for text that has changed since is dropped; the newer search fills the list.
                 if (inputText != FromEntry.Text?.Trim()) return;
                 var places = allPlaces.AutoCompletePlaces;

@@ -19,7 +19,7 @@ namespace BelviZa
     public partial class TabControlCustomSamplePage : ContentPage
     {
         private readonly DriverHelper driverHelper;
-        private ObservableCollection<DriverJobViewModel> bjn;
+        private ObservableCollection<DriverJobViewModel> jobDataList;
         private BookingPreDefinedInfo bookingPreDefinedInfo;
         private DriverProfileViewModel driverProfileViewModelData;
         private Task profileLoaded;
@@ -28,20 +28,20 @@ namespace BelviZa
 
         public ObservableCollection<DriverJobViewModel> GetjobDataList
         {
-            get { return bjn; }
+            get { return jobDataList; }
             set
             {
                 // The setter only raises PropertyChanged when the reference changes. Reassigning
                 // the same collection instance notifies nothing.
-                if (Equals(bjn, value))
+                if (Equals(jobDataList, value))
                     return;
-                bjn = value;
+                jobDataList = value;
                 OnPropertyChanged();
             }
         }
 
         public DriverJobViewModel driverJobView = new DriverJobViewModel();
-        private DriverActivationStatusViewModel isDriverAccountActive = new DriverActivationStatusViewModel();
+        private DriverActivationStatusViewModel driverActivationStatus = new DriverActivationStatusViewModel();
 
         public TabControlCustomSamplePage()
         {
@@ -147,11 +147,11 @@ namespace BelviZa
 
         private async void GetDriverAccountActivationStatus()
         {
-            isDriverAccountActive = await driverHelper.GetDriverActivationStatus();
+            driverActivationStatus = await driverHelper.GetDriverActivationStatus();
             // When the status call returns null, IsDriverActive keeps its previous global value.
-            if (isDriverAccountActive != null)
+            if (driverActivationStatus != null)
             {
-                NorlelorGlobalClass.IsDriverActive = isDriverAccountActive.IsActive;
+                NorlelorGlobalClass.IsDriverActive = driverActivationStatus.IsActive;
             }
         }
 
@@ -191,10 +191,10 @@ namespace BelviZa
         private async void BtnAdContact(object sender, EventArgs e)
         {
             BtnAdNumber.IsEnabled = false;
-            var getAllContacts = await driverHelper.GetEmergencyContacts();
+            var allContacts = await driverHelper.GetEmergencyContacts();
             // The limit of three contacts is enforced here on the client, using the count the
             // server returns. It matches the "Maximum 3 contacts" label.
-            if (getAllContacts.Count < 3)
+            if (allContacts.Count < 3)
                 await Navigation.PushModalAsync(new EmergencyContactAdd());
             else
                 await DisplayAlert("WARNING!", "You have reached the maximum emergency contact limit!", "Thanks!");
@@ -374,9 +374,9 @@ namespace BelviZa
             if (driverJobViewModelList != null)
             {
                 // distinct jobs on this property  Booking Id
-                var distinctIds = driverJobViewModelList.GroupBy(u => u.BookingId).Select(u => u.First()).ToList();
+                var distinctJobs = driverJobViewModelList.GroupBy(u => u.BookingId).Select(u => u.First()).ToList();
 
-                ListIncomingJobs.ItemsSource = distinctIds.Where(p => p.BookingStatusCode == BookingStatus.SB03.StatusCode).ToList();
+                ListIncomingJobs.ItemsSource = distinctJobs.Where(p => p.BookingStatusCode == BookingStatus.SB03.StatusCode).ToList();
             }
         }
 
@@ -398,15 +398,15 @@ namespace BelviZa
         private async void BtnLinkSharePassenger_Clicked(object sender, EventArgs e)
         {
             BtnLinkSharePassenger.IsEnabled = false;
-            var getPassengerInvitation = await driverHelper.InvitePassenger();
-            if (getPassengerInvitation != null)
+            var passengerInvitation = await driverHelper.InvitePassenger();
+            if (passengerInvitation != null)
             {
                 // The passenger link comes from AppSettingsManager settings, and the referral code
                 // comes from InvitePassenger. If InvitePassenger returns null, nothing is shared
                 // and the button is re-enabled.
                 await Share.RequestAsync(new ShareTextRequest
                 {
-                    Text = $"Referral code: {getPassengerInvitation.ReferenceNo}{"\n"}",
+                    Text = $"Referral code: {passengerInvitation.ReferenceNo}{"\n"}",
                     Uri = $"NORLELOR Passenger App Download Link: {AppSettingsManager.Settings["PassengerLink"]}"
                 });
             }
